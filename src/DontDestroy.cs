@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DontDestroy : MonoBehaviour 
+{
+
+	void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
+}

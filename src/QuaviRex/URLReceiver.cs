@@ -1,0 +1,13 @@
+using UnityEngine;
+
+
+namespace QuaviRex
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class URLReceiver : MonoBehaviour
+    {
+    }
+
+}
