@@ -31,7 +31,7 @@ public class InformationController : Midelio.Singleton<InformationController> {
 	public string lastSearch;
 	public string lastLogin;
 	public List<ClassData> classes;
-    public ClassData children;
+    public ClassData children = new ClassData();
     public UserInfo LoginData;
     private bool fetched = false;
 	public bool isGuest = false;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SybeNex;
 using SybeNex.Events;
-using SybeNex.Events.Language;
+using static SybeNex.Events.Language;
 using SybeNex.Models;
 using SybeNex.Net;
 using SybeNex.Utility;
@@ -112,7 +112,7 @@ public class SplashController : MonoBehaviour {
             else
             {
                 Debug.Log("We made it! Auto login  going in!");
-
+                _loggingIn = true;
             }
         }
     }
@@ -220,6 +220,7 @@ public class SplashController : MonoBehaviour {
     private IEnumerator OnHackerJackAPILogin(WWW response)
     {
         yield return response;
+        _loggingIn = false;
 
         if (response == null)
         {

@@ -82,4 +82,25 @@ namespace QuaviRex
 
 		#endregion
 	}
+
+	/// <summary>
+	/// The same helpers called on the URL itself: url.LoadSpriteFromURL().
+	/// </summary>
+	public static class WebUtilsExtensions
+	{
+		public static IEnumerator LoadSpriteFromURL (this string imageURL, WebUtils.AssetCallback<Sprite> callback = null)
+		{
+			return WebUtils.LoadSpriteFromURL (imageURL, callback);
+		}
+
+		public static Sprite GetSpriteFromURL (this string imageURL)
+		{
+			return WebUtils.GetSpriteFromURL (imageURL);
+		}
+
+		public static IEnumerator LoadSoundClipFromURL (this string soundURL, WebUtils.AssetCallback<AudioClip> callback = null)
+		{
+			return WebUtils.LoadSoundClipFromURL (soundURL, callback);
+		}
+	}
 }

@@ -1,0 +1,10 @@
+// QuaviRex.ServerName: which of its three servers QuaviRex.WebAPI talks to (its serialized setting).
+namespace QuaviRex
+{
+    public enum ServerName
+    {
+        Live,
+        Ian,
+        George
+    }
+}

@@ -1,0 +1,64 @@
+// SybeNex.Utility.GeniuSingleton<T>: the component singleton of SybeNex (WebAPI, ValleRa). The one
+// instance is kept in PrisaLio<T>.s_Instance, so GeniuSingleton<T>.Instance, PrisaLio<T>.Instance,
+// PrisaLio<T>.s_Instance and T.Instance are the same object.
+using UnityEngine;
+
+namespace SybeNex.Utility
+{
+	public class GeniuSingleton<T> : MonoBehaviour where T : MonoBehaviour
+	{
+		/// <summary>
+		/// Found in the scene or created on first use, kept across scene loads; made again after it
+		/// was destroyed.
+		/// </summary>
+		public static T Instance
+		{
+			get
+			{
+				lock (PrisaLio<T>.s_Lock)
+				{
+					if (PrisaLio<T>.s_Instance == null)
+					{
+						T[] found = FindObjectsOfType<T>();
+						if (found.Length > 0)
+							PrisaLio<T>.s_Instance = found[0];
+						else
+							PrisaLio<T>.s_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
+						DontDestroyOnLoad(PrisaLio<T>.s_Instance.gameObject);
+					}
+					return PrisaLio<T>.s_Instance;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Only a component of type T registers itself: PlayerPrefManager derives from
+		/// GeniuSingleton&lt;ValleRa&gt; but is no ValleRa. A second T leaves the first in place.
+		/// </summary>
+		protected virtual void Awake()
+		{
+			T self = this as T;
+			if (self == null)
+				return;
+
+			lock (PrisaLio<T>.s_Lock)
+			{
+				if (PrisaLio<T>.s_Instance == null)
+				{
+					PrisaLio<T>.s_Instance = self;
+					DontDestroyOnLoad(gameObject);
+				}
+			}
+		}
+
+		protected virtual void Start()
+		{
+		}
+
+		protected virtual void OnDestroy()
+		{
+			if (ReferenceEquals(PrisaLio<T>.s_Instance, this))
+				PrisaLio<T>.s_Instance = null;
+		}
+	}
+}

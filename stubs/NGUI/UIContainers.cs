@@ -1,0 +1,107 @@
+// Stand-in for NGUI's containers (Tasharen): UIWidgetContainer, UIGrid, UITable.
+// Reposition takes the active children (child order; UITable then sorts with onCustomSort when set) and stacks
+// them in one column, CellHeight apart. repositionNow repositions on the next Update; both reposition in Start.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public abstract class UIWidgetContainer : MonoBehaviour
+{
+    internal const float CellHeight = 100f;
+
+    internal static List<Transform> ActiveChildren(Transform parent)
+    {
+        List<Transform> list = new List<Transform>();
+        for (int i = 0; i < parent.childCount; ++i)
+        {
+            Transform child = parent.GetChild(i);
+            if (child != null && child.gameObject.activeSelf)
+                list.Add(child);
+        }
+        return list;
+    }
+
+    internal static void LayOutColumn(List<Transform> list)
+    {
+        for (int i = 0; i < list.Count; ++i)
+            list[i].localPosition = new Vector3(0f, -i * CellHeight, 0f);
+    }
+}
+
+public class UIGrid : UIWidgetContainer
+{
+    private bool mReposition;
+
+    public bool repositionNow
+    {
+        set
+        {
+            if (value)
+            {
+                mReposition = true;
+                enabled = true;
+            }
+        }
+    }
+
+    private void Start()
+    {
+        Reposition();
+    }
+
+    private void Update()
+    {
+        if (mReposition)
+            Reposition();
+    }
+
+    public List<Transform> GetChildList()
+    {
+        return ActiveChildren(transform);
+    }
+
+    public virtual void Reposition()
+    {
+        mReposition = false;
+        LayOutColumn(GetChildList());
+    }
+}
+
+public class UITable : UIWidgetContainer
+{
+    public Comparison<Transform> onCustomSort;
+
+    private bool mReposition;
+
+    public bool repositionNow
+    {
+        set
+        {
+            if (value)
+            {
+                mReposition = true;
+                enabled = true;
+            }
+        }
+    }
+
+    private void Start()
+    {
+        Reposition();
+    }
+
+    private void Update()
+    {
+        if (mReposition)
+            Reposition();
+    }
+
+    public void Reposition()
+    {
+        mReposition = false;
+        List<Transform> list = ActiveChildren(transform);
+        if (onCustomSort != null)
+            list.Sort(onCustomSort);
+        LayOutColumn(list);
+    }
+}

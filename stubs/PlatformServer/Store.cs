@@ -1,0 +1,300 @@
+// Platform API stand-in: the data it holds in memory (users, tokens, classes, games with questions, high fives,
+// reflections, scores, assignments, uploaded media) and the reference data read from seed.json.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+
+namespace PlatformServer
+{
+    public class User
+    {
+        public int Id, GroupId, ParentId, GradeId, Track;
+        public string Username, Password, Email = "", FirstName = "", LastName = "", Avatar = "", LastLogin = "", Benchmark = "";
+    }
+
+    public class Group
+    {
+        public int Id;
+        public string Code, Name, NameEs;
+    }
+
+    // One row of seed reference data: grades, subjects, class types, benchmarks (and levels), categories, bank images, apps.
+    public class Named
+    {
+        public int Id, RefId, Order, Width, Height;
+        public string Name, NameEs, Description = "", Scheme = "";
+    }
+
+    public class ClassRoom
+    {
+        public int Id, OwnerId, TypeId;
+        public string Name, Description = "";
+        public List<int> Students = new List<int>();
+    }
+
+    public class Answer
+    {
+        public int Id;
+        public string Text;
+        public bool IsCorrect;
+    }
+
+    public class Question
+    {
+        public int Id, Order;
+        public string Title = "", Description = "", Type = "", AnswerType = "", Difficulty = "", Message = "", IncorrectMessage = "", Image = "", Sound = "";
+        public List<Answer> Answers = new List<Answer>();
+    }
+
+    public class Reflection
+    {
+        public int UserId;
+        public string Text;
+        public DateTime Date;
+    }
+
+    public class Game
+    {
+        public int Id, CreatorId, TypeId, AppId, LanguageId, GradeId, SubjectId, Status = 1, ApproverId;
+        public string Title = "", Description = "", Icon = "", Sound = "";
+        public DateTime Created = DateTime.UtcNow;
+        public List<Question> Questions = new List<Question>();
+        public HashSet<int> HiFives = new HashSet<int>();
+        public HashSet<int> Viewers = new HashSet<int>();
+        public List<Reflection> Reflections = new List<Reflection>();
+        public Dictionary<int, int> BestScores = new Dictionary<int, int>();
+    }
+
+    public class Assignment
+    {
+        public int Id, GameId, UserId, AssignedBy;
+        public string Message = "", DueDate = "";
+        public bool Completed;
+    }
+
+    public class Token
+    {
+        public string Access, Refresh;
+        public int UserId;
+        public DateTime Expires;
+    }
+
+    public class Media
+    {
+        public byte[] Data;
+        public string Type;
+    }
+
+    public class Store
+    {
+        public string ClientId, ClientSecret;
+        public int TokenLifetime = 36000;
+        public List<Group> Groups = new List<Group>();
+        public List<Named> Grades, Subjects, ClassTypes, Benchmarks, Levels, Categories, BankImages, Apps;
+        public List<User> Users = new List<User>();
+        public List<Token> Tokens = new List<Token>();
+        public List<ClassRoom> Classes = new List<ClassRoom>();
+        public List<Game> Games = new List<Game>();
+        public List<Assignment> Assignments = new List<Assignment>();
+        public Dictionary<string, Media> MediaFiles = new Dictionary<string, Media>();
+        int nextId = 1;
+
+        public Store(string seedPath)
+        {
+            JsonElement root = JsonDocument.Parse(File.ReadAllText(seedPath)).RootElement;
+            ClientId = Str(root, "client_id");
+            ClientSecret = Str(root, "client_secret");
+            if (root.TryGetProperty("token_lifetime_seconds", out JsonElement life))
+                TokenLifetime = life.GetInt32();
+            foreach (JsonElement g in Rows(root, "users_groups"))
+                Groups.Add(new Group { Id = Int(g, "id"), Code = Str(g, "code"), Name = Str(g, "name"), NameEs = Str(g, "name_es") });
+            Grades = ReadNamed(root, "grades", null);
+            Subjects = ReadNamed(root, "subjects", null);
+            ClassTypes = ReadNamed(root, "class_types", null);
+            Benchmarks = ReadNamed(root, "benchmarks", null);
+            Levels = ReadNamed(root, "benchmarks_levels", "benchmark_id");
+            Categories = ReadNamed(root, "graphics_bank_categories", null);
+            BankImages = ReadNamed(root, "graphics_bank", "category_id");
+            Apps = ReadNamed(root, "apps", null);
+            foreach (Named image in BankImages)
+                MediaFiles["bank_" + image.Id + ".png"] = new Media { Data = BlankPng(image.Width > 0 ? image.Width : 128, image.Height > 0 ? image.Height : 128), Type = "image/png" };
+            foreach (JsonElement u in Rows(root, "users"))
+            {
+                Users.Add(new User
+                {
+                    Id = NewId(), Username = Str(u, "username"), Password = Str(u, "password"), Email = Str(u, "email"),
+                    FirstName = Str(u, "first_name"), LastName = Str(u, "last_name"), GroupId = Int(u, "group_id"), GradeId = Int(u, "grade_id")
+                });
+            }
+        }
+
+        public int NewId()
+        {
+            return nextId++;
+        }
+
+        static IEnumerable<JsonElement> Rows(JsonElement root, string key)
+        {
+            JsonElement list;
+            if (root.TryGetProperty(key, out list) && list.ValueKind == JsonValueKind.Array)
+                return list.EnumerateArray().ToList();
+            return new List<JsonElement>();
+        }
+
+        static List<Named> ReadNamed(JsonElement root, string key, string refKey)
+        {
+            List<Named> result = new List<Named>();
+            foreach (JsonElement e in Rows(root, key))
+            {
+                result.Add(new Named
+                {
+                    Id = Int(e, "id"), Name = Str(e, "name"), NameEs = Str(e, "name_es"), RefId = refKey == null ? 0 : Int(e, refKey),
+                    Order = Int(e, "order"), Width = Int(e, "width"), Height = Int(e, "height"), Description = Str(e, "description"), Scheme = Str(e, "scheme")
+                });
+            }
+            return result;
+        }
+
+        static string Str(JsonElement e, string key)
+        {
+            JsonElement v;
+            return e.TryGetProperty(key, out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : "";
+        }
+
+        static int Int(JsonElement e, string key)
+        {
+            JsonElement v;
+            return e.TryGetProperty(key, out v) && v.ValueKind == JsonValueKind.Number ? v.GetInt32() : 0;
+        }
+
+        public static string Name(Named n, bool es)
+        {
+            if (n == null)
+                return "";
+            return es && !string.IsNullOrEmpty(n.NameEs) ? n.NameEs : n.Name;
+        }
+
+        public static Named Find(List<Named> list, int id)
+        {
+            return list.FirstOrDefault(n => n.Id == id);
+        }
+
+        public User UserById(int id)
+        {
+            return Users.FirstOrDefault(u => u.Id == id);
+        }
+
+        public User UserByName(string username)
+        {
+            return Users.FirstOrDefault(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public Group GroupOf(User u)
+        {
+            return Groups.FirstOrDefault(g => g.Id == u.GroupId);
+        }
+
+        public string GroupCode(User u)
+        {
+            Group g = u == null ? null : GroupOf(u);
+            return g == null ? "" : g.Code;
+        }
+
+        public Game GameById(int id)
+        {
+            return Games.FirstOrDefault(g => g.Id == id);
+        }
+
+        // Whether `manager` may assign to, edit or see `student`: the student is the manager, their kid, or in one of their classes.
+        public bool Manages(User manager, User student)
+        {
+            return manager.Id == student.Id || student.ParentId == manager.Id
+                || Classes.Any(c => c.OwnerId == manager.Id && c.Students.Contains(student.Id));
+        }
+
+        public Token IssueToken(User user, int lifetimeSeconds, string refresh)
+        {
+            Token t = new Token
+            {
+                Access = Guid.NewGuid().ToString("N"), Refresh = refresh ?? Guid.NewGuid().ToString("N"),
+                UserId = user.Id, Expires = DateTime.UtcNow.AddSeconds(lifetimeSeconds)
+            };
+            Tokens.Add(t);
+            return t;
+        }
+
+        // Stores decoded upload bytes and answers their path under /media/, or null for an empty upload.
+        public string SaveMedia(string base64, string prefix)
+        {
+            if (string.IsNullOrEmpty(base64))
+                return null;
+            int comma = base64.IndexOf(',');
+            if (base64.StartsWith("data:") && comma > 0)
+                base64 = base64.Substring(comma + 1);
+            byte[] data = Convert.FromBase64String(base64.Trim());
+            string head = Encoding.ASCII.GetString(data, 0, Math.Min(12, data.Length));
+            string ext = data.Length > 8 && data[0] == 0x89 && head.Substring(1, 3) == "PNG" ? ".png" : data.Length > 2 && data[0] == 0xFF && data[1] == 0xD8 ? ".jpg"
+                : head.StartsWith("RIFF") && head.EndsWith("WAVE") ? ".wav" : ".bin";
+            string type = ext == ".png" ? "image/png" : ext == ".jpg" ? "image/jpeg" : ext == ".wav" ? "audio/wav" : "application/octet-stream";
+            string name = prefix + "_" + NewId() + ext;
+            MediaFiles[name] = new Media { Data = data, Type = type };
+            return "/media/" + name;
+        }
+
+        // A blank (white) PNG of the given size, for the graphics bank's seed images.
+        public static byte[] BlankPng(int width, int height)
+        {
+            MemoryStream raw = new MemoryStream();
+            for (int y = 0; y < height; y++)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < width * 3; x++)
+                    raw.WriteByte(255);
+            }
+            MemoryStream packed = new MemoryStream();
+            using (ZLibStream z = new ZLibStream(packed, CompressionLevel.Optimal, true))
+                raw.WriteTo(z);
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            byte[] header = new byte[13];
+            BigEndian(header, 0, (uint)width);
+            BigEndian(header, 4, (uint)height);
+            header[8] = 8;
+            header[9] = 2;
+            Chunk(png, "IHDR", header);
+            Chunk(png, "IDAT", packed.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void Chunk(MemoryStream s, string type, byte[] data)
+        {
+            byte[] typed = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            byte[] number = new byte[4];
+            BigEndian(number, 0, (uint)data.Length);
+            s.Write(number, 0, 4);
+            s.Write(typed, 0, typed.Length);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in typed)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            BigEndian(number, 0, ~crc);
+            s.Write(number, 0, 4);
+        }
+
+        static void BigEndian(byte[] buffer, int at, uint value)
+        {
+            buffer[at] = (byte)(value >> 24);
+            buffer[at + 1] = (byte)(value >> 16);
+            buffer[at + 2] = (byte)(value >> 8);
+            buffer[at + 3] = (byte)value;
+        }
+    }
+}

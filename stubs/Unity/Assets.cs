@@ -1,0 +1,241 @@
+// Stand-ins for UnityEngine's asset types: Texture, Texture2D (size read from PNG/JPEG headers, EncodeToPNG gives a
+// real blank PNG), Sprite, Resources (files under <output>/Resources), and AssetBundle/AssetBundleManifest/Hash128
+// (plain stand-ins that hold nothing).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        int w, h;
+
+        public virtual int width { get { return w; } set { w = value; } }
+        public virtual int height { get { return h; } set { h = value; } }
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            return StandInPng.Blank(width, height);
+        }
+
+        // Unity gives an 8x8 texture for bytes it cannot decode.
+        internal static Texture2D StandInFromBytes(byte[] data)
+        {
+            int w = 8, h = 8;
+            if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                w = BigEndian(data, 16, 4);
+                h = BigEndian(data, 20, 4);
+            }
+            else if (data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8)
+            {
+                int i = 2;
+                while (i + 9 < data.Length && data[i] == 0xFF)
+                {
+                    int marker = data[i + 1];
+                    if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                    {
+                        h = BigEndian(data, i + 5, 2);
+                        w = BigEndian(data, i + 7, 2);
+                        break;
+                    }
+                    i += 2 + BigEndian(data, i + 2, 2);
+                }
+            }
+            return new Texture2D(w, h);
+        }
+
+        static int BigEndian(byte[] data, int offset, int count)
+        {
+            int value = 0;
+            for (int i = 0; i < count; i++)
+                value = (value << 8) | data[offset + i];
+            return value;
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        Texture2D tex;
+
+        public Texture2D texture { get { return tex; } }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { tex = texture };
+        }
+    }
+
+    // A real PNG (RGB, all white) written with a zlib stream and CRC-32.
+    internal static class StandInPng
+    {
+        static uint[] crcTable;
+
+        internal static byte[] Blank(int width, int height)
+        {
+            width = Math.Max(1, width);
+            height = Math.Max(1, height);
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
+            byte[] header = new byte[13];
+            PutInt(header, 0, width);
+            PutInt(header, 4, height);
+            header[8] = 8;
+            header[9] = 2;
+            Chunk(png, "IHDR", header);
+            MemoryStream pixels = new MemoryStream();
+            using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Optimal, true))
+            {
+                byte[] row = new byte[1 + width * 3];
+                for (int i = 1; i < row.Length; i++)
+                    row[i] = 0xFF;
+                for (int y = 0; y < height; y++)
+                    z.Write(row, 0, row.Length);
+            }
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void PutInt(byte[] buffer, int offset, int value)
+        {
+            buffer[offset] = (byte)(value >> 24);
+            buffer[offset + 1] = (byte)(value >> 16);
+            buffer[offset + 2] = (byte)(value >> 8);
+            buffer[offset + 3] = (byte)value;
+        }
+
+        static void Chunk(Stream output, string type, byte[] data)
+        {
+            byte[] chunk = new byte[12 + data.Length];
+            PutInt(chunk, 0, data.Length);
+            for (int i = 0; i < 4; i++)
+                chunk[4 + i] = (byte)type[i];
+            Buffer.BlockCopy(data, 0, chunk, 8, data.Length);
+            PutInt(chunk, 8 + data.Length, (int)Crc(chunk, 4, 4 + data.Length));
+            output.Write(chunk, 0, chunk.Length);
+        }
+
+        static uint Crc(byte[] data, int offset, int count)
+        {
+            if (crcTable == null)
+            {
+                uint[] table = new uint[256];
+                for (uint n = 0; n < 256; n++)
+                {
+                    uint c = n;
+                    for (int k = 0; k < 8; k++)
+                        c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+                    table[n] = c;
+                }
+                crcTable = table;
+            }
+            uint crc = 0xFFFFFFFFu;
+            for (int i = offset; i < offset + count; i++)
+                crc = crcTable[(crc ^ data[i]) & 0xFF] ^ (crc >> 8);
+            return crc ^ 0xFFFFFFFFu;
+        }
+    }
+
+    public static class Resources
+    {
+        static readonly string[] extensions = { ".png", ".jpg", ".jpeg", ".wav" };
+
+        static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
+
+        public static Object Load(string path)
+        {
+            foreach (string ext in extensions)
+            {
+                string file = Path.Combine(Root, path + ext);
+                if (File.Exists(file))
+                    return LoadFile(file, typeof(Object));
+            }
+            return null;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            List<string> files = new List<string>();
+            string folder = Path.Combine(Root, path);
+            if (Directory.Exists(folder))
+                files.AddRange(Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal));
+            foreach (string ext in extensions)
+            {
+                if (File.Exists(folder + ext))
+                    files.Add(folder + ext);
+            }
+            List<T> assets = new List<T>();
+            foreach (string file in files)
+            {
+                T asset = LoadFile(file, typeof(T)) as T;
+                if (asset != null)
+                    assets.Add(asset);
+            }
+            return assets.ToArray();
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation op = new AsyncOperation();
+            op.StandInComplete();
+            return op;
+        }
+
+        static Object LoadFile(string file, Type type)
+        {
+            string ext = Path.GetExtension(file).ToLowerInvariant();
+            Object asset = null;
+            if (ext == ".wav")
+            {
+                asset = AudioClip.StandInFromWav(File.ReadAllBytes(file));
+            }
+            else if (ext == ".png" || ext == ".jpg" || ext == ".jpeg")
+            {
+                Texture2D texture = Texture2D.StandInFromBytes(File.ReadAllBytes(file));
+                if (type.IsAssignableFrom(typeof(Sprite)))
+                    asset = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                else
+                    asset = texture;
+            }
+            if (asset == null || !type.IsInstanceOfType(asset))
+                return null;
+            asset.name = Path.GetFileNameWithoutExtension(file);
+            if (asset is Sprite)
+                ((Sprite)asset).texture.name = asset.name;
+            return asset;
+        }
+    }
+
+    public struct Hash128
+    {
+    }
+
+    public sealed class AssetBundle : Object
+    {
+        public Object LoadAsset(string name) { return null; }
+        public Object LoadAsset(string name, Type type) { return null; }
+        public T[] LoadAllAssets<T>() where T : Object { return new T[0]; }
+        public T[] LoadAssetWithSubAssets<T>(string name) where T : Object { return new T[0]; }
+        public void Unload(bool unloadAllLoadedObjects) { }
+    }
+
+    public class AssetBundleManifest : Object
+    {
+        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
+        public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(); }
+        public string[] GetAllAssetBundlesWithVariant() { return new string[0]; }
+    }
+}
