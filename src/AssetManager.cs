@@ -363,6 +363,7 @@ public class AssetManager : Midelio.Singleton<AssetManager>
     void OnDisable()
     {
         SceneManager.sceneLoaded -= OnLevelFinishedLoading;
+        AssetManagerEvents.OnFinishedLoadingAllRequiredAssets -= FinishedLoading;
         if (useBundles && !ReferenceEquals(bundles, null))
         {
             Debug.Log("Unloading Bundles");
@@ -387,6 +388,7 @@ public class AssetManager : Midelio.Singleton<AssetManager>
     void OnEnable()
     {
         SceneManager.sceneLoaded += OnLevelFinishedLoading;
+        AssetManagerEvents.OnFinishedLoadingAllRequiredAssets += FinishedLoading;
     }
 
     /// <summary>

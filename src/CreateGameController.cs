@@ -293,7 +293,6 @@ public class CreateGameController : MonoBehaviour
     /// </summary>
     public void EditGame(SearchGameData data, GameObject gameCard)
     {
-        Title = Localization.Get("edit_ebook");
         _gameData = data;
         _gameCard = gameCard;
 
@@ -306,6 +305,7 @@ public class CreateGameController : MonoBehaviour
         SubjectScrollpicker.setSubjectOverrideID(data.subject.id.ToString());
 
         gameObject.SetActive(true);
+        Title = Localization.Get("edit_ebook");
 
         EditQuestionsButtons.SetActive(true);
         CreateQuestionButtons.SetActive(false);
@@ -332,6 +332,7 @@ public class CreateGameController : MonoBehaviour
         InstructionInput.value = string.Empty;
 
         Icon.sprite2D = null;
+        Audio.NewRecording();
         TextToHide.SetActive(true);
     }
 

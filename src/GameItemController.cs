@@ -449,6 +449,7 @@ public class GameItemController : MonoBehaviour {
     }
 
     public void PlayGame(){
+        OnClick();
     }
 	
 	public void PendingAction(){

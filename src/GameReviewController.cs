@@ -146,6 +146,7 @@ public class GameReviewController : MonoBehaviour
     void OnClick ()
     {
         Globals.SetGameID (_data.id);
+        PlayerPrefs.SetInt("BackFromReview", 1);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("04_Game");
 	}
 
@@ -439,6 +440,7 @@ public class Gamelist_Controller : MonoBehaviour
         if (PlayerPrefs.GetInt("BackFromReview", 0) == 1)
         {
             PlayerPrefs.SetInt("BackFromReview", 0);
+            isAfterEditing = true;
             ShowGamesToReview();
         }
         else if (PlayerPrefs.GetInt("BackFromGame", 0) == 1)
@@ -452,8 +454,8 @@ public class Gamelist_Controller : MonoBehaviour
         // the grade panel instead of fetching.
         if (!Midelio.Singleton<InformationController>.Instance.access.Contains("student") || !Midelio.Singleton<InformationController>.Instance.isGuest)
         {
-            // After returning from a game, Search above has already sent a request, so a second
-            // fetch is skipped.
+            // After returning from a game, Search or ShowGamesToReview above has already sent a
+            // request, so a second fetch is skipped.
             if (!isAfterEditing)
             {
                 FetchFromServer(UInt32.MaxValue);
@@ -476,7 +478,7 @@ public class Gamelist_Controller : MonoBehaviour
     {
         GameItemController P1 = t1.GetComponent<GameItemController> ();
         GameItemController P2 = t2.GetComponent<GameItemController> ();
-        return P2.Id.CompareTo(P1.Id);
+        return uint.Parse(P2.Id).CompareTo(uint.Parse(P1.Id));
     }
 
     /// <summary>
@@ -896,7 +898,7 @@ public class Gamelist_Controller : MonoBehaviour
 		{
 			InformationController.Search.Language = UInt32.MaxValue;
 
-			SpanishButton.sprite2D = Spanish_Selected;
+			SpanishButton.sprite2D = Spanish_Unselected;
 			EnglishButton.sprite2D = English_Unselected;
 		}
 		else

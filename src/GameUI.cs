@@ -304,7 +304,7 @@ public class GameUI : MonoBehaviour {
         _userLiked = data.user_hifive == "true" ? 1 : 0;
 
         if (data.user_hifive == "true")
-            High5Toggle.value = !High5Toggle.value;
+            High5Toggle.value = true;
         
         StartCoroutine(LoadInstructionsImage(data.resource_image));
     }

@@ -173,6 +173,15 @@ public class GradeSubjectScrollpicker : OpenScrollpickerWithRemoteData
     public void setSubjectOverrideID(string id)
     {
         this.overrideSubjectID = id;
+        // Rows loaded by an earlier opening show the overridden grade and subject at once (the grade
+        // override is set first); before the load, GradeCallback picks it.
+        foreach (string key in this.gradeDict.Keys)
+        {
+            if (this.gradeDict[key] == this.overrideGradeID && this.subjectDict[key] == id)
+            {
+                this.Value0 = key;
+            }
+        }
     }
 
     public void setGradeOverrideID(string id)

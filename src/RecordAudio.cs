@@ -105,6 +105,7 @@ public class RecordAudio : MonoBehaviour
 
 	private void StopPlayingAudio()
 	{
+		RecordingAudio.Stop();
 		_spriteRenderer.sprite2D = Play;
 		_state = 2;
 	}

@@ -470,8 +470,9 @@ public class RegisterController : MonoBehaviour
             yield break;
         }
 
-        // Stores the typed credentials even after an edit, where the password field was hidden.
-        ValleRa.Instance.SetCredentials(Username_Input.value, Password_Input.value);
+        // Stores the typed credentials where the next start's auto-login reads them; after an edit
+        // the hidden password field is empty, so the stored pair stays as it was.
+        Globals.SetUserCredentials(Username_Input.value, Password_Input.value);
 
 
         //If it's a new account
@@ -484,7 +485,7 @@ public class RegisterController : MonoBehaviour
         }
         else
         {
-            FinishEditUser();
+            StartCoroutine(ApiCallback(response));
         }
     }
 

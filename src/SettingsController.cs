@@ -196,6 +196,14 @@ public class SettingsController : MonoBehaviour
 	
 	public void RefreshClasses()
 	{
+		DeleteOldEntries(MyAssignmentsGrid.transform);
+		MyAssignmentsGrid.gameObject.SetActive(true);
+		foreach (ClassData data in Midelio.Singleton<InformationController>.Instance.classes)
+		{
+			GameObject obj = NGUITools.AddChild(MyAssignmentsGrid.gameObject, ClassPrefab);
+			obj.GetComponent<ClassUI>().LoadInformation(data, this);
+		}
+		RepositionClassGrid();
 		GameEvents.ShowSpinner(false);
 	}
 	

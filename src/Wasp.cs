@@ -31,9 +31,7 @@ public class Wasp : MonoBehaviour {
 
 
 	// Use this for initialization
-	void Start () {
-		// Start runs after SetPhase, which is called straight after Instantiate, so the chase
-		// speed and turn rate set there are overwritten here.
+	void Awake () {
 		speed = normalSpeed;
 		turnSpeed = normalTurnSpeed;
 	}

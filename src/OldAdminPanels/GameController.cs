@@ -121,7 +121,7 @@ namespace OldAdminPanels
 
         private void Start()
         {
-            GameSceneEvents.ShowSpinner(true);
+            GameEvents.ShowSpinner(true);
             // Clears the flag left in PlayerPrefs by an earlier session; FetchGameInformation sets
             // it again from the game ID.
             StandAlonePlay(false);
@@ -263,7 +263,7 @@ namespace OldAdminPanels
 
                 Game_Interface.LoadGameData(_currentGameData);
             }
-            GameSceneEvents.ShowSpinner(false);
+            GameEvents.ShowSpinner(false);
 	        
         }
 

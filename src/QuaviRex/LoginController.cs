@@ -51,7 +51,7 @@ namespace QuaviRex
             SetVisible = DoSetVisible;
 
             // A stored refresh token signs the player in without typing credentials.
-            if (ObscuredPrefs.HasKey("REFRESH_TOKEN"))
+            if (!string.IsNullOrEmpty(ObscuredPrefs.GetString("REFRESH_TOKEN")))
             {
                 Refresh();
             }

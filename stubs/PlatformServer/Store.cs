@@ -235,6 +235,9 @@ namespace PlatformServer
             int comma = base64.IndexOf(',');
             if (base64.StartsWith("data:") && comma > 0)
                 base64 = base64.Substring(comma + 1);
+            // Base64Encoder joins the word "base64" to the data with no separator.
+            if (base64.StartsWith("base64"))
+                base64 = base64.Substring(6);
             byte[] data = Convert.FromBase64String(base64.Trim());
             string head = Encoding.ASCII.GetString(data, 0, Math.Min(12, data.Length));
             string ext = data.Length > 8 && data[0] == 0x89 && head.Substring(1, 3) == "PNG" ? ".png" : data.Length > 2 && data[0] == 0xFF && data[1] == 0xD8 ? ".jpg"

@@ -31,6 +31,7 @@ public class Host : IDisposable
         // A new process: the statics the app keeps between scenes start over.
         SetStatic(typeof(Globals), "bSetupComplete", false);
         InformationController.Search = new InformationController.SearchInformation();
+        SetStatic(typeof(QuaviRex.Cache), "instance", null);
     }
 
     public void Dispose()
