@@ -13,11 +13,6 @@ public class GuestUserUIHandler : MonoBehaviour
 
     public static GuestUserUIHandler instance;
 
-    /// <summary>
-    /// The end screen; found in the scene when unset.
-    /// </summary>
-    public UIController uiController;
-
     void Awake()
     {
         instance = this;
@@ -40,21 +35,18 @@ public class GuestUserUIHandler : MonoBehaviour
 
     /// <summary>
     /// A guest's end screen only reads the scores: EndGame then shows it and PostScore loads the
-    /// scores without posting. Here the high five and reflection buttons are shut, as
-    /// UIController.Awake does when the guest was known at scene start.
+    /// scores without posting. Here the high five and reflection buttons of the scene's end screen
+    /// are shut, as UIController.Awake does when the guest was known at scene start.
     /// </summary>
     public void GuestUserTakeOver()
     {
         if (!Midelio.Singleton<InformationController>.Instance.isGuest)
             return;
 
-        if (uiController == null)
-        {
-            UIController[] found = FindObjectsOfType<UIController>();
-            if (found.Length == 0)
-                return;
-            uiController = found[0];
-        }
+        UIController[] found = FindObjectsOfType<UIController>();
+        if (found.Length == 0)
+            return;
+        UIController uiController = found[0];
 
         ShutButton(uiController.HighFiveButton);
         ShutButton(uiController.CommentsButton);

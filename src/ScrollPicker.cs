@@ -6,18 +6,13 @@ using UnityEngine;
 
 public class ScrollPicker : MonoBehaviour
 {
-    /// <summary>
-    /// Optional; when unset, the first UILabel under the panel shows the title.
-    /// </summary>
-    public UILabel TitleLabel;
-
     OpenScrollpicker _owner;
     List<List<string>> _columns = new List<List<string>>();
     List<int> _selected = new List<int>();
 
     /// <summary>
-    /// Each column starts at its first value. The lists are copied: rows the owner adds later show
-    /// only when it loads the picker again.
+    /// Each column starts at its first value; the first UILabel under the panel shows the title.
+    /// The lists are copied: rows the owner adds later show only when it loads the picker again.
     /// </summary>
     public void LoadScrollpicker(string title, List<List<string>> values, OpenScrollpicker owner)
     {
@@ -33,7 +28,7 @@ public class ScrollPicker : MonoBehaviour
             }
         }
 
-        UILabel label = TitleLabel != null ? TitleLabel : gameObject.GetComponentInChildren<UILabel>(true);
+        UILabel label = gameObject.GetComponentInChildren<UILabel>(true);
         if (label != null)
         {
             label.text = title;

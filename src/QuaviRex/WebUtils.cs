@@ -88,9 +88,9 @@ namespace QuaviRex
 	/// </summary>
 	public static class WebUtilsExtensions
 	{
-		public static IEnumerator LoadSpriteFromURL (this string imageURL, WebUtils.AssetCallback<Sprite> callback = null)
+		public static IEnumerator LoadSpriteFromURL (this string imageURL)
 		{
-			return WebUtils.LoadSpriteFromURL (imageURL, callback);
+			return WebUtils.LoadSpriteFromURL (imageURL);
 		}
 
 		public static Sprite GetSpriteFromURL (this string imageURL)
@@ -98,9 +98,9 @@ namespace QuaviRex
 			return WebUtils.GetSpriteFromURL (imageURL);
 		}
 
-		public static IEnumerator LoadSoundClipFromURL (this string soundURL, WebUtils.AssetCallback<AudioClip> callback = null)
+		public static IEnumerator LoadSoundClipFromURL (this string soundURL)
 		{
-			return WebUtils.LoadSoundClipFromURL (soundURL, callback);
+			return WebUtils.LoadSoundClipFromURL (soundURL);
 		}
 	}
 }

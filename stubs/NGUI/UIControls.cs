@@ -1,15 +1,9 @@
 // Stand-in for NGUI's controls (Tasharen): UIToggle, UIButtonColor, UIButton, UIInput.
 // They hold their state; clicks and typing are the host's part (it calls the handlers and sets UIInput.value).
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIToggle : UIWidgetContainer
 {
-    private static readonly List<UIToggle> sEnabled = new List<UIToggle>();
-
-    // Inspector field, as in NGUI: enabled toggles sharing a non-zero group are exclusive (radio buttons).
-    public int group;
-
     private bool mIsActive;
 
     public bool value
@@ -21,26 +15,7 @@ public class UIToggle : UIWidgetContainer
     // notify: NGUI would call the inspector's onChange listeners; the stand-in has none.
     public void Set(bool state, bool notify = true)
     {
-        if (mIsActive == state)
-            return;
         mIsActive = state;
-        if (!state || group == 0)
-            return;
-        foreach (UIToggle other in sEnabled.ToArray())
-        {
-            if (other != null && other != this && other.group == group)
-                other.Set(false, notify);
-        }
-    }
-
-    private void OnEnable()
-    {
-        sEnabled.Add(this);
-    }
-
-    private void OnDisable()
-    {
-        sEnabled.Remove(this);
     }
 }
 
@@ -49,21 +24,17 @@ public class UIButtonColor : UIWidgetContainer
     public enum State
     {
         Normal = 0,
-        Hover = 1,
-        Pressed = 2,
         Disabled = 3,
     }
 
     public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 
-    private State mState = State.Normal;
     private Color mDefaultColor;
     private bool mHasDefault;
 
     // Tints the widget on this object: disabledColor when Disabled, its own first colour otherwise.
     public virtual void SetState(State state, bool instant)
     {
-        mState = state;
         UIWidget widget = GetComponent<UIWidget>();
         if (widget == null)
             return;
@@ -72,7 +43,7 @@ public class UIButtonColor : UIWidgetContainer
             mDefaultColor = widget.color;
             mHasDefault = true;
         }
-        widget.color = mState == State.Disabled ? disabledColor : mDefaultColor;
+        widget.color = state == State.Disabled ? disabledColor : mDefaultColor;
     }
 }
 

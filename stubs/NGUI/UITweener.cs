@@ -40,20 +40,16 @@ public abstract class UITweener : MonoBehaviour
         }
     }
 
-    protected abstract void OnUpdate(float factor);
+    internal abstract void OnUpdate(float factor);
 }
 
 public class TweenAlpha : UITweener
 {
-    // Inspector fields, as in NGUI; the stand-in defaults to a fade-in (0 -> 1), played back by PlayReverse.
-    public float from = 0f;
-    public float to = 1f;
-
-    // Drives the alpha of the widget on this object, if any.
-    protected override void OnUpdate(float factor)
+    // Drives the alpha of the widget on this object, if any: a fade-in (0 -> 1), played back by PlayReverse.
+    internal override void OnUpdate(float factor)
     {
         UIWidget widget = GetComponent<UIWidget>();
         if (widget != null)
-            widget.alpha = from + (to - from) * factor;
+            widget.alpha = factor;
     }
 }

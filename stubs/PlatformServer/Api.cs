@@ -47,7 +47,7 @@ namespace PlatformServer
                 case "grades_subjects": return GradeSubjects(call);
                 case "graphics_bank_categories": return Localized(store.Categories, call);
                 case "graphics_bank": return SearchBank(call);
-                case "games": return get ? (object)AppList() : SearchGames(call);
+                case "games": return get ? (object)store.Apps.Select(a => Obj("id", a.Id, "name", a.Name)).ToList() : SearchGames(call);
                 case "resources_info": return ResourceInfo(GameArg(arg), call);
                 case "create_resource": return CreateGame(call, ref status);
                 case "edit_resource": return EditGame(OwnGame(arg, call), call);
@@ -73,7 +73,7 @@ namespace PlatformServer
 
         object TokenGrant(Call call, ref int status)
         {
-            string id = call.S("client_id"), secret = call.S("client_secret"), auth = call.Authorization.Trim();
+            string id = "", secret = "", auth = call.Authorization.Trim();
             if (auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
             {
                 string[] pair = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6).Trim())).Split(new[] { ':' }, 2);
@@ -87,19 +87,15 @@ namespace PlatformServer
             {
                 User user = store.Users.FirstOrDefault(u => u.Username == call.S("username") && u.Password == call.S("password"));
                 if (user == null)
-                    throw new ApiError(400, Obj("error", "invalid_grant", "error_description", "Invalid credentials given."));
+                    throw new ApiError(400, Obj("error", "invalid_grant"));
                 user.LastLogin = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
                 return TokenReply(store.IssueToken(user, TokenLifetimeSeconds, null));
             }
-            if (grant == "refresh_token")
-            {
-                // The refresh token stays valid (no rotation): both clients may keep a copy of it.
-                Token old = store.Tokens.LastOrDefault(t => t.Refresh == call.S("refresh_token") && call.Has("refresh_token"));
-                if (old == null)
-                    throw new ApiError(400, Obj("error", "invalid_grant", "error_description", "Invalid refresh token."));
-                return TokenReply(store.IssueToken(store.UserById(old.UserId), TokenLifetimeSeconds, old.Refresh));
-            }
-            throw new ApiError(400, Obj("error", "unsupported_grant_type"));
+            // Else the refresh_token grant. The refresh token stays valid (no rotation): both clients may keep a copy of it.
+            Token old = store.Tokens.LastOrDefault(t => t.Refresh == call.S("refresh_token") && call.Has("refresh_token"));
+            if (old == null)
+                throw new ApiError(400, Obj("error", "invalid_grant"));
+            return TokenReply(store.IssueToken(store.UserById(old.UserId), TokenLifetimeSeconds, old.Refresh));
         }
 
         object TokenReply(Token t)
@@ -109,16 +105,16 @@ namespace PlatformServer
 
         object UserInfo(User u, Call call)
         {
-            return Obj("id", u.Id, "username", u.Username, "first_name", u.FirstName, "last_name", u.LastName, "email", u.Email,
+            return Obj("id", u.Id, "first_name", u.FirstName, "last_name", u.LastName, "email", u.Email,
                 "avatar", call.Abs(u.Avatar), "group", store.GroupCode(u), "group_id", u.GroupId, "last_login", u.LastLogin);
         }
 
         void CheckFree(string username, string email, User self)
         {
             if (!string.IsNullOrEmpty(username) && store.Users.Any(u => u != self && string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase)))
-                throw new ApiError(400, Obj("username", new[] { "This field already exists" }, "errorMsg", "username: This field already exists"));
+                throw Fail(400, "username: This field already exists");
             if (!string.IsNullOrEmpty(email) && store.Users.Any(u => u != self && string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase)))
-                throw new ApiError(400, Obj("email", new[] { "This field already exists" }, "errorMsg", "email: This field already exists"));
+                throw Fail(400, "email: This field already exists");
         }
 
         static void Require(Call call, params string[] keys)
@@ -126,7 +122,7 @@ namespace PlatformServer
             foreach (string key in keys)
             {
                 if (!call.Has(key))
-                    throw new ApiError(400, Obj("errors", new[] { key + ": This field is required." }, "errorMsg", key + ": This field is required."));
+                    throw Fail(400, key + ": This field is required.");
             }
         }
 
@@ -135,7 +131,7 @@ namespace PlatformServer
             Require(call, "username", "password", "email", "firstname", "lastname", "group_id");
             CheckFree(call.S("username"), call.S("email"), null);
             if (!store.Groups.Any(g => g.Id == call.I("group_id", 0)))
-                throw new ApiError(400, Obj("errors", new[] { "group_id: Invalid group." }));
+                throw Fail(400, "group_id: Invalid group.");
             User user = new User
             {
                 Id = store.NewId(), Username = call.S("username"), Password = call.S("password"), Email = call.S("email"),
@@ -144,15 +140,15 @@ namespace PlatformServer
             user.Avatar = store.SaveMedia(call.S("base64_icon"), "avatar") ?? "";
             store.Users.Add(user);
             status = 201;
-            return UserInfo(user, call);
+            return Obj();
         }
 
         object ForgotPassword(Call call, ref int status)
         {
             User user = store.Users.FirstOrDefault(u => u.Username == call.S("username"));
             if (user == null || !call.Has("email") || !string.Equals(user.Email, call.S("email"), StringComparison.OrdinalIgnoreCase))
-                throw new ApiError(400, Obj("status", "Bad Request", "message", "Username and e-mail do not match."));
-            return Obj("status", "OK", "message", "A password reset e-mail was sent to " + user.Email);
+                throw new ApiError(400, Obj("status", "Bad Request"));
+            return Obj();
         }
 
         object EditProfile(Call call)
@@ -171,10 +167,7 @@ namespace PlatformServer
             if (call.Has("lastname"))
                 me.LastName = call.S("lastname");
             me.Avatar = avatar ?? me.Avatar;
-            Dictionary<string, object> reply = (Dictionary<string, object>)UserInfo(me, call);
-            reply["avatar_url"] = call.Abs(me.Avatar);
-            reply["status"] = "success";
-            return reply;
+            return Obj("avatar_url", call.Abs(me.Avatar));
         }
 
         #endregion
@@ -203,8 +196,6 @@ namespace PlatformServer
                 kid.LastName = call.S("lastname");
             kid.GradeId = call.I("grade_id", kid.GradeId);
             kid.Track = call.I("learning_track_id", kid.Track);
-            if (call.Has("reading_benchmark_id"))
-                kid.Benchmark = call.S("reading_benchmark_id");
         }
 
         // A student joins the class of class_id, or else becomes the caller's kid.
@@ -221,7 +212,7 @@ namespace PlatformServer
                 kid.ParentId = call.User.Id;
             store.Users.Add(kid);
             status = 201;
-            return Obj("status", "success", "message", "Student registered successfully", "id", kid.Id);
+            return Obj("message", "Student registered successfully", "id", kid.Id);
         }
 
         object EditStudent(Call call)
@@ -239,23 +230,23 @@ namespace PlatformServer
                 if (!room.Students.Contains(kid.Id))
                     room.Students.Add(kid.Id);
             }
-            return Obj("error", "None", "status", "success", "message", "Student profile updated");
+            return Obj("error", "None");
         }
 
         object ClassList(Call call)
         {
             IEnumerable<ClassRoom> mine = store.Classes.Where(c => c.OwnerId == call.User.Id || c.Students.Contains(call.User.Id));
-            return Obj("classes", mine.Select(c => Obj("id", c.Id, "name", c.Name, "description", c.Description, "class_type_id", c.TypeId,
+            return Obj("classes", mine.Select(c => Obj("id", c.Id, "name", c.Name, "class_type_id", c.TypeId,
                 "students", c.Students.Select(id => Kid(store.UserById(id), call)).ToList())).ToList());
         }
 
         object AddClass(Call call, ref int status)
         {
             Require(call, "class_name");
-            ClassRoom room = new ClassRoom { Id = store.NewId(), OwnerId = call.User.Id, Name = call.S("class_name").Trim(), TypeId = call.I("class_type_id", 0), Description = call.S("class_description").Trim() };
+            ClassRoom room = new ClassRoom { Id = store.NewId(), OwnerId = call.User.Id, Name = call.S("class_name").Trim(), TypeId = call.I("class_type_id", 0) };
             store.Classes.Add(room);
             status = 201;
-            return Obj("Error", "None", "id", room.Id, "name", room.Name);
+            return Obj("id", room.Id);
         }
 
         object Approvers(User me)
@@ -269,7 +260,7 @@ namespace PlatformServer
 
         object Approver(User u)
         {
-            return Obj("id", u.Id, "username", u.Username, "first_name", u.FirstName, "last_name", u.LastName, "group", store.GroupCode(u), "group_id", u.GroupId);
+            return Obj("id", u.Id, "username", u.Username);
         }
 
         #endregion
@@ -301,15 +292,8 @@ namespace PlatformServer
             string keyword = call.S("keyword").Trim();
             int category = call.I("category_id", 0);
             IEnumerable<Named> hits = store.BankImages.Where(n => (category == 0 || n.RefId == category)
-                && (keyword.Length == 0 || n.Name.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0 || (n.NameEs ?? "").IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0));
-            return Obj("Graphics", hits.Select(n => Obj("id", n.Id, "name", Store.Name(n, call.Spanish), "image", call.Abs("/media/bank_" + n.Id + ".png"), "category_id", n.RefId)).ToList());
-        }
-
-        // GET api/games/ (QuaviRex.WebAPI.GetGames): the platform's apps, a top-level array of GameInfo.
-        object AppList()
-        {
-            return store.Apps.Select(a => Obj("id", a.Id, "created_at", "2017-01-01T00:00:00Z", "updated_at", "2017-01-01T00:00:00Z",
-                "name", a.Name, "description", a.Description, "scheme", a.Scheme)).ToList();
+                && (keyword.Length == 0 || n.Name.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0 || n.NameEs.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0));
+            return Obj("Graphics", hits.Select(n => Obj("id", n.Id, "name", Store.Name(n, call.Spanish), "image", call.Abs("/media/bank_" + n.Id + ".png"))).ToList());
         }
 
         #endregion
@@ -338,32 +322,22 @@ namespace PlatformServer
             return store.Assignments.LastOrDefault(a => a.GameId == g.Id && a.UserId == u.Id && !a.Completed);
         }
 
-        // Fields shared by the game list (SybeNex.Models.SearchGameData) and resources_info (GameData, QuaviRex.ResourceInfo).
-        // user_hifive and assigned are JSON booleans: QuaviRex.ResourceInfo and the MiniJSON reader (GameItemController's
-        // (bool) cast) need a boolean, and SearchGameData/GameData read them as strings compared with "true", which is
-        // the JSON text JsonUtility keeps for a scalar read into a string. status and language are numbers for the same reason.
-        Dictionary<string, object> GameFields(Game g, Call call, Assignment a)
-        {
-            User creator = store.UserById(g.CreatorId);
-            User assigner = a == null ? null : store.UserById(a.AssignedBy);
-            return Obj("id", g.Id, "title", g.Title, "description", g.Description, "language", g.LanguageId, "status", g.Status,
-                "resource_image", call.Abs(g.Icon), "sound", call.Abs(g.Sound), "type", g.TypeId, "game", g.AppId,
-                "hifive_count", g.HiFives.Count, "user_hifive", g.HiFives.Contains(call.User.Id), "total_comments", g.Reflections.Count, "views", g.Viewers.Count,
-                "user", g.CreatorId, "creator_username", creator == null ? "" : creator.Username, "creator_role", store.GroupCode(creator),
-                "creator_avatar", creator == null ? "" : call.Abs(creator.Avatar), "assigned", a != null,
-                "assigned_by", assigner == null ? "" : assigner.Username, "due_date", a == null ? "" : a.DueDate, "message", a == null ? "" : a.Message,
-                "created_at", g.Created.ToString("yyyy-MM-ddTHH:mm:ssZ"));
-        }
-
-        // A game card: grade and subject as objects, as SearchGameData reads them.
+        // A game card of the game list (SybeNex.Models.SearchGameData). user_hifive and assigned are JSON booleans: the
+        // MiniJSON reader (GameItemController's (bool) cast) needs a boolean, and SearchGameData reads them as strings compared
+        // with "true", which is the JSON text JsonUtility keeps for a scalar read into a string. status and language are
+        // numbers for the same reason; grade and subject are objects whose id is read.
         object Card(Game g, Call call, Assignment a = null)
         {
             a = a ?? OpenAssignment(g, call.User);
-            Dictionary<string, object> card = GameFields(g, call, a);
-            card["is_assigned"] = a != null;
-            card["grade"] = Obj("id", g.GradeId, "name", Store.Name(Store.Find(store.Grades, g.GradeId), call.Spanish));
-            card["subject"] = Obj("id", g.SubjectId, "name", Store.Name(Store.Find(store.Subjects, g.SubjectId), call.Spanish));
-            return card;
+            User creator = store.UserById(g.CreatorId);
+            User assigner = a == null ? null : store.UserById(a.AssignedBy);
+            return Obj("id", g.Id, "title", g.Title, "description", g.Description, "language", g.LanguageId, "status", g.Status,
+                "resource_image", call.Abs(g.Icon), "hifive_count", g.HiFives.Count, "user_hifive", g.HiFives.Contains(call.User.Id),
+                "total_comments", g.Reflections.Count, "views", g.Viewers.Count,
+                "user", g.CreatorId, "creator_username", creator == null ? "" : creator.Username, "creator_role", store.GroupCode(creator),
+                "creator_avatar", creator == null ? "" : call.Abs(creator.Avatar), "assigned", a != null, "is_assigned", a != null,
+                "assigned_by", assigner == null ? "" : assigner.Username, "due_date", a == null ? "" : a.DueDate, "message", a == null ? "" : a.Message,
+                "grade", Obj("id", g.GradeId), "subject", Obj("id", g.SubjectId));
         }
 
         object SearchGames(Call call)
@@ -378,28 +352,21 @@ namespace PlatformServer
             return Obj("Games", hits.OrderByDescending(g => g.Id).Select(g => Card(g, call)).ToList());
         }
 
-        // resources_info: GameData / QuaviRex.ResourceInfo. grade and subject are names here (ResourceInfo reads strings;
-        // GameData has neither), questions carry their answers and media URLs.
+        // resources_info: GameData / QuaviRex.ResourceInfo, the MiniJSON readers of hifive_count and user_hifive (a JSON
+        // boolean, as in Card). Questions carry their answers and media URLs; every string of QuaviRex.Questions/Answers is
+        // given, as their ToString (logged on load) fails on a null.
         object ResourceInfo(Game g, Call call)
         {
             if (g.CreatorId != call.User.Id)
                 g.Viewers.Add(call.User.Id);
-            Dictionary<string, object> info = GameFields(g, call, OpenAssignment(g, call.User));
-            string grade = Store.Name(Store.Find(store.Grades, g.GradeId), call.Spanish);
-            string subject = Store.Name(Store.Find(store.Subjects, g.SubjectId), call.Spanish);
-            info["grade"] = grade;
-            info["subject"] = subject;
-            info["grade_subject"] = (grade + " " + subject).Trim();
-            info["active"] = true;
-            info["Error"] = "None";
-            info["questions"] = g.Questions.OrderBy(q => q.Order).ThenBy(q => q.Id).Select(q => Obj("id", q.Id, "resource", g.Id, "order", q.Order,
-                "title", q.Title, "description", q.Description, "type", q.Type, "difficulty_level", q.Difficulty,
-                // QuaviRex.Questions.answer_type is a number: "single" is 1, any other kind 2.
-                "answer_type", q.AnswerType == "single" ? 1 : 2, "message", q.Message, "incorrect_message", q.IncorrectMessage,
+            return Obj("description", g.Description, "status", g.Status, "resource_image", call.Abs(g.Icon), "sound", call.Abs(g.Sound),
+                "hifive_count", g.HiFives.Count, "user_hifive", g.HiFives.Contains(call.User.Id), "total_comments", g.Reflections.Count,
+                "questions", g.Questions.OrderBy(q => q.Order).ThenBy(q => q.Id).Select(q => Obj("id", q.Id, "order", q.Order,
+                "title", q.Title, "description", q.Description, "type", q.Type, "difficulty_level", q.Difficulty, "incorrect_message", q.IncorrectMessage,
                 "question_image", call.Abs(q.Image), "question_sound", call.Abs(q.Sound),
                 // is_correct: a JSON boolean (QuaviRex.Answers reads bool; SybeNex AnswerData compares its string with "true").
-                "answer", q.Answers.Select(x => Obj("id", x.Id, "text", x.Text, "is_correct", x.IsCorrect, "icon", "", "sound", "")).ToList())).ToList();
-            return info;
+                // Answers have no media of their own.
+                "answer", q.Answers.Select(x => Obj("text", x.Text, "is_correct", x.IsCorrect, "icon", "", "sound", "")).ToList())).ToList());
         }
 
         void ReadGame(Game g, Call call)
@@ -435,7 +402,7 @@ namespace PlatformServer
         {
             store.Games.Remove(g);
             store.Assignments.RemoveAll(a => a.GameId == g.Id);
-            return Obj("Error", "None", "resource_id", g.Id);
+            return Obj("Error", "None");
         }
 
         object SaveQuestion(Game g, Question q, Call call, ref int status)
@@ -449,24 +416,22 @@ namespace PlatformServer
             q.Title = call.S("title");
             q.Description = call.Has("description") ? call.S("description") : q.Title;
             q.Type = call.S("question_type");
-            q.AnswerType = call.S("answer_type");
             q.Difficulty = call.S("difficulty_level");
             q.Order = call.I("order", g.Questions.Count + 1);
-            q.Message = call.S("message");
             q.IncorrectMessage = call.S("incorrect_answer_message");
             q.Image = image ?? q.Image;
             q.Sound = sound ?? q.Sound;
             q.Answers.Clear();
             foreach (string text in call.Texts("correct_answers"))
-                q.Answers.Add(new Answer { Id = store.NewId(), Text = text, IsCorrect = true });
+                q.Answers.Add(new Answer { Text = text, IsCorrect = true });
             foreach (string text in call.Texts("incorrect_answers"))
-                q.Answers.Add(new Answer { Id = store.NewId(), Text = text, IsCorrect = false });
+                q.Answers.Add(new Answer { Text = text, IsCorrect = false });
             if (isNew)
             {
                 g.Questions.Add(q);
                 status = 201;
             }
-            return Obj("Error", "None", "question_id", q.Id, "resource_id", g.Id);
+            return Obj("Error", "None");
         }
 
         object EditQuestion(string arg, Call call, bool delete)
@@ -482,7 +447,7 @@ namespace PlatformServer
             if (delete)
             {
                 g.Questions.Remove(question);
-                return Obj("Error", "None", "question_id", id);
+                return Obj("Error", "None");
             }
             int status = 200;
             return SaveQuestion(g, question, call, ref status);
@@ -501,7 +466,7 @@ namespace PlatformServer
             if (creator && !approver && store.GroupCode(call.User) == "student" && (next == 5 || next == 6))
                 throw Fail(403, "A student's game needs an approver.");
             g.Status = next;
-            return Obj("Error", "None", "resource_id", g.Id, "status", g.Status);
+            return Obj();
         }
 
         object SendForApproval(Call call)
@@ -512,14 +477,14 @@ namespace PlatformServer
                 throw Fail(400, "user_id: Invalid approver.");
             g.ApproverId = approver.Id;
             g.Status = 2;
-            return Obj("Error", "None", "resource_id", g.Id, "status", g.Status);
+            return Obj();
         }
 
         object HiFive(Game g, User me)
         {
             if (!g.HiFives.Remove(me.Id))
                 g.HiFives.Add(me.Id);
-            return Obj("Error", "None", "hifive_count", g.HiFives.Count, "user_hifive", g.HiFives.Contains(me.Id));
+            return Obj();
         }
 
         // reflections GET: RateController reads resource.comments (MiniJSON) and the typed CommentsData reads a top-level
@@ -527,22 +492,21 @@ namespace PlatformServer
         object Reflections(Game g, Call call)
         {
             List<Reflection> list = g.Reflections.AsEnumerable().Reverse().ToList();
-            return Obj("comments", list.Select(r => r.Text).ToList(), "resource", Obj("id", g.Id, "title", g.Title,
-                "comments", list.Select(r => ReflectionRow(r, call)).ToList()));
+            return Obj("comments", list.Select(r => r.Text).ToList(), "resource", Obj("comments", list.Select(r => ReflectionRow(r, call)).ToList()));
         }
 
         object ReflectionRow(Reflection r, Call call)
         {
             User u = store.UserById(r.UserId);
-            return Obj("username", u == null ? "" : u.Username, "image", u == null ? "" : call.Abs(u.Avatar), "comment", r.Text, "date", r.Date.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+            return Obj("username", u == null ? "" : u.Username, "image", u == null ? "" : call.Abs(u.Avatar), "comment", r.Text);
         }
 
         object AddReflection(Game g, Call call, ref int status)
         {
             Require(call, "reflection");
-            g.Reflections.Add(new Reflection { UserId = call.User.Id, Text = call.S("reflection"), Date = DateTime.UtcNow });
+            g.Reflections.Add(new Reflection { UserId = call.User.Id, Text = call.S("reflection") });
             status = 201;
-            return Obj("Error", "None", "result", "success", "total_comments", g.Reflections.Count);
+            return Obj();
         }
 
         // The ten best scores, one per player, lowest first: the hangman leaderboard lists them in reverse and
@@ -551,7 +515,7 @@ namespace PlatformServer
         {
             List<object> top = g.BestScores.OrderByDescending(s => s.Value).Take(10).Reverse()
                 .Select(s => (object)Obj("user", store.UserById(s.Key) == null ? "" : store.UserById(s.Key).Username, "score", s.Value)).ToList();
-            return Obj("result", "success", "error", "", "scores", top);
+            return Obj("result", "success", "scores", top);
         }
 
         object PostScore(Game g, Call call, ref int status)
@@ -588,14 +552,14 @@ namespace PlatformServer
                 throw Fail(400, "user_ids: This field is required.");
             List<User> fresh = users.Where(u => OpenAssignment(g, u) == null).ToList();
             if (fresh.Count == 0)
-                throw new ApiError(400, Obj("Error", "This game has already been assigned", "message", "This game has already been assigned to these users."));
+                throw Fail(400, "This game has already been assigned to these users.");
             foreach (User u in fresh)
             {
-                store.Assignments.Add(new Assignment { Id = store.NewId(), GameId = g.Id, UserId = u.Id, AssignedBy = call.User.Id,
+                store.Assignments.Add(new Assignment { GameId = g.Id, UserId = u.Id, AssignedBy = call.User.Id,
                     Message = call.S("message"), DueDate = call.S("date") });
             }
             status = 201;
-            return Obj("Error", "None", "resource_id", g.Id, "user_ids", fresh.Select(u => u.Id).ToList());
+            return Obj("Error", "None");
         }
 
         // The caller's open assignments; ?game_id= filters by app id, ?type_id= by the game's type.
@@ -614,13 +578,10 @@ namespace PlatformServer
 
         object CompleteAssignment(Call call)
         {
-            int id = call.I("resource_id", -1), done = 0;
+            int id = call.I("resource_id", -1);
             foreach (Assignment a in store.Assignments.Where(x => x.GameId == id && x.UserId == call.User.Id && !x.Completed))
-            {
                 a.Completed = true;
-                done++;
-            }
-            return Obj("Error", "None", "resource_id", id, "completed", done);
+            return Obj();
         }
 
         #endregion

@@ -1,5 +1,5 @@
-// Platform API stand-in: the console entry. Serves on 127.0.0.1 at the port of its first argument, else
-// STANDIN_SERVER_PORT, else 8780, with the seed data of its second argument or seed.json beside it, until stopped.
+// Platform API stand-in: the console entry. Serves on 127.0.0.1 at the port of its argument, else
+// STANDIN_SERVER_PORT, else 8780, with the seed data of seed.json beside it, until stopped.
 using System;
 using System.Threading;
 
@@ -18,7 +18,7 @@ namespace PlatformServer
                 Console.Error.WriteLine("Bad port: " + portText);
                 return 2;
             }
-            Server server = new Server(port, args.Length > 1 ? args[1] : Server.DefaultSeedPath);
+            Server server = new Server(port);
             server.LogRequests = true;
             server.Start();
             Console.WriteLine("Platform API stand-in on " + server.Url + " (client id " + server.ClientId + ")");

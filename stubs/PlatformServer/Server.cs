@@ -61,7 +61,7 @@ namespace PlatformServer
         public int I(string key, int fallback)
         {
             long value;
-            return long.TryParse(S(key).Trim().TrimEnd('/'), out value) && value >= int.MinValue && value <= int.MaxValue ? (int)value : fallback;
+            return long.TryParse(S(key).Trim(), out value) && value >= int.MinValue && value <= int.MaxValue ? (int)value : fallback;
         }
 
         // The "text" of each entry of a JSON list of objects, e.g. correct_answers: [{"text":"cat"}].
@@ -75,8 +75,6 @@ namespace PlatformServer
                 {
                     if (e.ValueKind == JsonValueKind.Object && e.TryGetProperty("text", out t) && !string.IsNullOrEmpty(t.GetString()))
                         result.Add(t.GetString());
-                    else if (e.ValueKind == JsonValueKind.String && !string.IsNullOrEmpty(e.GetString()))
-                        result.Add(e.GetString());
                 }
             }
             return result;
@@ -84,7 +82,7 @@ namespace PlatformServer
 
         public bool Spanish
         {
-            get { return S("lang").Trim().TrimEnd('/').ToLowerInvariant().StartsWith("es"); }
+            get { return S("lang").ToLowerInvariant().StartsWith("es"); }
         }
 
         public string Abs(string path)
@@ -93,7 +91,7 @@ namespace PlatformServer
         }
     }
 
-    public partial class Server : IDisposable
+    public partial class Server
     {
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         readonly Store store;
@@ -101,23 +99,14 @@ namespace PlatformServer
         HttpListener listener;
         int port;
 
-        public Server(int port, string seedPath)
+        // The seed data is seed.json beside the assembly.
+        public Server(int port)
         {
             this.port = port;
-            store = new Store(seedPath);
-            TokenLifetimeSeconds = store.TokenLifetime;
+            store = new Store(Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "seed.json"));
+            TokenLifetimeSeconds = 36000;
         }
 
-        public Server(int port) : this(port, DefaultSeedPath)
-        {
-        }
-
-        public static string DefaultSeedPath
-        {
-            get { return Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "seed.json"); }
-        }
-
-        public int Port { get { return port; } }
         public string Url { get { return "http://127.0.0.1:" + port; } }
         public string ClientId { get { return store.ClientId; } }
         public string ClientSecret { get { return store.ClientSecret; } }
@@ -127,7 +116,7 @@ namespace PlatformServer
         // Every request answered, as "METHOD path?query status body", for tests to read what was sent.
         public readonly List<string> Requests = new List<string>();
 
-        // Starts listening; a port of 0 takes a free one, which Port and Url then give.
+        // Starts listening; a port of 0 takes a free one, which Url then gives.
         public void Start()
         {
             if (port == 0)
@@ -149,11 +138,6 @@ namespace PlatformServer
                 return;
             listener.Close();
             listener = null;
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         async Task Loop()
@@ -270,8 +254,7 @@ namespace PlatformServer
                 if (t != null && t.Expires > DateTime.UtcNow)
                     return store.UserById(t.UserId);
             }
-            const string message = "Authentication credentials were not provided.";
-            throw new ApiError(401, Obj("detail", message, "Error", message));
+            throw Fail(401, "Authentication credentials were not provided.");
         }
 
         // A JSON object from key, value pairs, in order.

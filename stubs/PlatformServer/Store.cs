@@ -13,7 +13,7 @@ namespace PlatformServer
     public class User
     {
         public int Id, GroupId, ParentId, GradeId, Track;
-        public string Username, Password, Email = "", FirstName = "", LastName = "", Avatar = "", LastLogin = "", Benchmark = "";
+        public string Username, Password, Email = "", FirstName = "", LastName = "", Avatar = "", LastLogin = "";
     }
 
     public class Group
@@ -26,19 +26,18 @@ namespace PlatformServer
     public class Named
     {
         public int Id, RefId, Order, Width, Height;
-        public string Name, NameEs, Description = "", Scheme = "";
+        public string Name, NameEs;
     }
 
     public class ClassRoom
     {
         public int Id, OwnerId, TypeId;
-        public string Name, Description = "";
+        public string Name;
         public List<int> Students = new List<int>();
     }
 
     public class Answer
     {
-        public int Id;
         public string Text;
         public bool IsCorrect;
     }
@@ -46,7 +45,7 @@ namespace PlatformServer
     public class Question
     {
         public int Id, Order;
-        public string Title = "", Description = "", Type = "", AnswerType = "", Difficulty = "", Message = "", IncorrectMessage = "", Image = "", Sound = "";
+        public string Title = "", Description = "", Type = "", Difficulty = "", IncorrectMessage = "", Image = "", Sound = "";
         public List<Answer> Answers = new List<Answer>();
     }
 
@@ -54,14 +53,12 @@ namespace PlatformServer
     {
         public int UserId;
         public string Text;
-        public DateTime Date;
     }
 
     public class Game
     {
         public int Id, CreatorId, TypeId, AppId, LanguageId, GradeId, SubjectId, Status = 1, ApproverId;
         public string Title = "", Description = "", Icon = "", Sound = "";
-        public DateTime Created = DateTime.UtcNow;
         public List<Question> Questions = new List<Question>();
         public HashSet<int> HiFives = new HashSet<int>();
         public HashSet<int> Viewers = new HashSet<int>();
@@ -71,7 +68,7 @@ namespace PlatformServer
 
     public class Assignment
     {
-        public int Id, GameId, UserId, AssignedBy;
+        public int GameId, UserId, AssignedBy;
         public string Message = "", DueDate = "";
         public bool Completed;
     }
@@ -92,7 +89,6 @@ namespace PlatformServer
     public class Store
     {
         public string ClientId, ClientSecret;
-        public int TokenLifetime = 36000;
         public List<Group> Groups = new List<Group>();
         public List<Named> Grades, Subjects, ClassTypes, Benchmarks, Levels, Categories, BankImages, Apps;
         public List<User> Users = new List<User>();
@@ -108,8 +104,6 @@ namespace PlatformServer
             JsonElement root = JsonDocument.Parse(File.ReadAllText(seedPath)).RootElement;
             ClientId = Str(root, "client_id");
             ClientSecret = Str(root, "client_secret");
-            if (root.TryGetProperty("token_lifetime_seconds", out JsonElement life))
-                TokenLifetime = life.GetInt32();
             foreach (JsonElement g in Rows(root, "users_groups"))
                 Groups.Add(new Group { Id = Int(g, "id"), Code = Str(g, "code"), Name = Str(g, "name"), NameEs = Str(g, "name_es") });
             Grades = ReadNamed(root, "grades", null);
@@ -153,7 +147,7 @@ namespace PlatformServer
                 result.Add(new Named
                 {
                     Id = Int(e, "id"), Name = Str(e, "name"), NameEs = Str(e, "name_es"), RefId = refKey == null ? 0 : Int(e, refKey),
-                    Order = Int(e, "order"), Width = Int(e, "width"), Height = Int(e, "height"), Description = Str(e, "description"), Scheme = Str(e, "scheme")
+                    Order = Int(e, "order"), Width = Int(e, "width"), Height = Int(e, "height")
                 });
             }
             return result;
@@ -186,11 +180,6 @@ namespace PlatformServer
         public User UserById(int id)
         {
             return Users.FirstOrDefault(u => u.Id == id);
-        }
-
-        public User UserByName(string username)
-        {
-            return Users.FirstOrDefault(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase));
         }
 
         public Group GroupOf(User u)
@@ -232,17 +221,13 @@ namespace PlatformServer
         {
             if (string.IsNullOrEmpty(base64))
                 return null;
-            int comma = base64.IndexOf(',');
-            if (base64.StartsWith("data:") && comma > 0)
-                base64 = base64.Substring(comma + 1);
             // Base64Encoder joins the word "base64" to the data with no separator.
             if (base64.StartsWith("base64"))
                 base64 = base64.Substring(6);
             byte[] data = Convert.FromBase64String(base64.Trim());
             string head = Encoding.ASCII.GetString(data, 0, Math.Min(12, data.Length));
-            string ext = data.Length > 8 && data[0] == 0x89 && head.Substring(1, 3) == "PNG" ? ".png" : data.Length > 2 && data[0] == 0xFF && data[1] == 0xD8 ? ".jpg"
-                : head.StartsWith("RIFF") && head.EndsWith("WAVE") ? ".wav" : ".bin";
-            string type = ext == ".png" ? "image/png" : ext == ".jpg" ? "image/jpeg" : ext == ".wav" ? "audio/wav" : "application/octet-stream";
+            string ext = data.Length > 8 && data[0] == 0x89 && head.Substring(1, 3) == "PNG" ? ".png" : head.StartsWith("RIFF") && head.EndsWith("WAVE") ? ".wav" : ".bin";
+            string type = ext == ".png" ? "image/png" : ext == ".wav" ? "audio/wav" : "application/octet-stream";
             string name = prefix + "_" + NewId() + ext;
             MediaFiles[name] = new Media { Data = data, Type = type };
             return "/media/" + name;

@@ -7,6 +7,10 @@ public class UM_Camera
 {
     private static UM_Camera sInstance;
 
+    private UM_Camera()
+    {
+    }
+
     public static UM_Camera Instance
     {
         get

@@ -13,6 +13,7 @@ namespace UnityEngine
     {
         int w, h;
 
+        internal Texture() { }
         public virtual int width { get { return w; } set { w = value; } }
         public virtual int height { get { return h; } set { h = value; } }
     }
@@ -225,6 +226,7 @@ namespace UnityEngine
 
     public sealed class AssetBundle : Object
     {
+        internal AssetBundle() { }
         public Object LoadAsset(string name) { return null; }
         public Object LoadAsset(string name, Type type) { return null; }
         public T[] LoadAllAssets<T>() where T : Object { return new T[0]; }
@@ -234,6 +236,7 @@ namespace UnityEngine
 
     public class AssetBundleManifest : Object
     {
+        AssetBundleManifest() { }
         public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
         public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(); }
         public string[] GetAllAssetBundlesWithVariant() { return new string[0]; }

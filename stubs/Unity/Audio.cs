@@ -17,13 +17,13 @@ namespace UnityEngine
             this.data = data;
         }
 
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
+        internal int samples { get; private set; }
+        internal int channels { get; private set; }
+        internal int frequency { get; private set; }
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
         // Fills data with interleaved samples starting at frame offsetSamples, as Unity does.
-        public bool GetData(float[] data, int offsetSamples)
+        internal bool GetData(float[] data, int offsetSamples)
         {
             int start = offsetSamples * channels;
             int count = Math.Max(0, Math.Min(data.Length, this.data.Length - start));

@@ -196,11 +196,10 @@ namespace UnityEngine
         }
     }
 
+    // Nothing reads a rect's values (Sprite.Create keeps the whole texture).
     public struct Rect
     {
-        internal float x, y, width, height;
-
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(float x, float y, float width, float height) { }
     }
 
     public struct Color

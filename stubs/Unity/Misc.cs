@@ -2,7 +2,6 @@
 // the screen), GeometryUtility, Canvas, colliders, SpriteRenderer, Animator, Physics2D (queries over the
 // colliders that exist; no simulation), Screen, ScreenOrientation, SystemLanguage and the inspector attributes.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -93,21 +92,16 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
     }
 
+    // No animation clips: Play has nothing to run.
     public sealed class Animator : Behaviour
     {
-        internal string StandInState;
-
-        public void Play(string stateName) { StandInState = stateName; }
+        public void Play(string stateName) { }
     }
 
     public static class Physics2D
     {
-        internal static readonly List<Collider2D[]> ignored = new List<Collider2D[]>();
-
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-            ignored.Add(new Collider2D[] { collider1, collider2 });
-        }
+        // No simulation, so no contact between two colliders to ignore.
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) { }
 
         // The nearest enabled collider on an active object whose circle (a CircleCollider2D's scaled radius,
         // else its position) reaches within radius of the point.
@@ -140,11 +134,8 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Unknown = 0,
         Portrait = 1,
-        PortraitUpsideDown = 2,
         LandscapeLeft = 3,
-        LandscapeRight = 4,
         AutoRotation = 5
     }
 
@@ -174,16 +165,13 @@ namespace UnityEngine
     {
         English = 10,
         Portuguese = 28,
-        Spanish = 34,
-        Unknown = 42
+        Spanish = 34
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
-        internal readonly string header;
-
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     public sealed class HideInInspector : Attribute

@@ -88,7 +88,6 @@ namespace UnityEngine
         float progressValue;
         bool allow = true;
         internal int sceneIndex = -1;
-        internal int sceneMode;
 
         internal AsyncOperation() { }
 

@@ -41,7 +41,6 @@ namespace UnityEngine
         // Identity, so engine lists and dictionaries never confuse two destroyed objects.
         public override bool Equals(object other) { return ReferenceEquals(this, other); }
         public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
-        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public static void Destroy(Object obj) { if (!IsNull(obj)) StandIn.pendingDestroy.Add(obj); }
 
         public static void Destroy(Object obj, float t)

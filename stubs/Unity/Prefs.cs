@@ -59,7 +59,7 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Read(key) != null; }
-        public static void DeleteKey(string key) { Store(key, null); }
+        internal static void DeleteKey(string key) { Store(key, null); }
         public static void SetInt(string key, int value) { Store(key, (long)value); }
         public static void SetString(string key, string value) { Store(key, value ?? ""); }
         public static int GetInt(string key) { return GetInt(key, 0); }

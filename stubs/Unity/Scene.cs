@@ -16,7 +16,7 @@ namespace UnityEngine.SceneManagement
         public string name { get { return SceneManager.BuildList[index]; } }
     }
 
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public static class SceneManager
     {
@@ -51,7 +51,6 @@ namespace UnityEngine.SceneManagement
             if (index < 0) return null;
             AsyncOperation op = new AsyncOperation();
             op.sceneIndex = index;
-            op.sceneMode = (int)mode;
             loading.Add(op);
             return op;
         }
@@ -67,17 +66,14 @@ namespace UnityEngine.SceneManagement
         static void Request(int index)
         {
             if (StandIn.inFrame) pending = index;
-            else Apply(index, LoadSceneMode.Single);
+            else Apply(index);
         }
 
-        static void Apply(int index, LoadSceneMode mode)
+        static void Apply(int index)
         {
-            if (mode == LoadSceneMode.Single)
-            {
-                foreach (GameObject go in StandIn.live.ToArray())
-                    if (go.tr.parentT == null && !go.dontDestroy) StandIn.DestroyNow(go);
-                active = index;
-            }
+            foreach (GameObject go in StandIn.live.ToArray())
+                if (go.tr.parentT == null && !go.dontDestroy) StandIn.DestroyNow(go);
+            active = index;
             Action builder;
             if (StandIn.SceneBuilders != null && StandIn.SceneBuilders.TryGetValue(BuildList[index], out builder))
             {
@@ -88,7 +84,7 @@ namespace UnityEngine.SceneManagement
             if (handlers == null) return;
             foreach (UnityAction<Scene, LoadSceneMode> handler in handlers.GetInvocationList())
             {
-                try { handler(new Scene(index), mode); }
+                try { handler(new Scene(index), LoadSceneMode.Single); }
                 catch (Exception e) { Debug.LogError(e); }
             }
         }
@@ -101,7 +97,7 @@ namespace UnityEngine.SceneManagement
             {
                 int index = pending;
                 pending = -1;
-                Apply(index, LoadSceneMode.Single);
+                Apply(index);
             }
             foreach (AsyncOperation op in loading.ToArray())
             {
@@ -110,7 +106,7 @@ namespace UnityEngine.SceneManagement
                 {
                     loading.Remove(op);
                     op.StandInComplete();
-                    Apply(op.sceneIndex, (LoadSceneMode)op.sceneMode);
+                    Apply(op.sceneIndex);
                 }
             }
         }

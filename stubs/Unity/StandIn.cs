@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     public static class StandIn
     {
-        public static float FrameTime = 0.05f;
+        const float FrameTime = 0.05f;
         public static Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
 
         internal class Timed
@@ -101,7 +101,6 @@ namespace UnityEngine
             Time.StandInReset();
             Input.StandInReset();
             Screen.StandInReset();
-            Physics2D.ignored.Clear();
             SceneManager.StandInReset();
             PlayerPrefs.StandInReload();
             global::Localization.StandInReset();
@@ -397,26 +396,21 @@ namespace UnityEngine
         internal static void StandInReset() { now = 0; delta = 0; scale = 1f; }
     }
 
-    public enum KeyCode { None = 0, Tab = 9, Return = 13, Escape = 27, V = 118 }
+    public enum KeyCode { Tab = 9, Return = 13, Escape = 27, V = 118 }
 
     public static class Input
     {
         static HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
         static HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        static readonly HashSet<int> buttons = new HashSet<int>();
+
+        static HashSet<int> buttons = new HashSet<int>();
 
         public static Vector3 mousePosition { get; set; }
+        public static bool GetMouseButton(int button) { return buttons.Contains(button); }
+        internal static void StandInMouse(int button, bool down) { if (down) buttons.Add(button); else buttons.Remove(button); }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-        public static bool GetMouseButton(int button) { return buttons.Contains(button); }
         internal static void StandInPress(KeyCode key) { nextKeys.Add(key); }
-
-        internal static void StandInMouse(int button, bool down)
-        {
-            if (down) buttons.Add(button);
-            else buttons.Remove(button);
-        }
-
         internal static void StandInBeginFrame() { keys = nextKeys; nextKeys = new HashSet<KeyCode>(); }
         internal static void StandInEndFrame() { keys.Clear(); }
 

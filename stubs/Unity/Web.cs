@@ -47,7 +47,7 @@ namespace UnityEngine
 
         public bool isDone { get { return done; } }
         public string error { get { return done ? errorText : null; } }
-        public byte[] bytes { get { return done ? body : new byte[0]; } }
+        byte[] bytes { get { return done ? body : new byte[0]; } }
         public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
         public Texture2D texture { get { return Texture2D.StandInFromBytes(bytes); } }
         public AssetBundle assetBundle { get { return bundle ?? (bundle = new AssetBundle()); } }
