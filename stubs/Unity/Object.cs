@@ -133,7 +133,8 @@ namespace UnityEngine
         }
 
         // Objects of the cloned hierarchy map to their clones; arrays and List<> get their own copy (as
-        // Unity's per-instance serialized data); anything else is kept.
+        // Unity's per-instance serialized data); a dictionary, never serialized, is a new empty one, as a
+        // new component's field initializer leaves it; anything else is kept.
         static object Remap(object value, Dictionary<object, object> map)
         {
             object mapped;
@@ -156,6 +157,8 @@ namespace UnityEngine
                     copy.Add(item is Object && map.TryGetValue(item, out mapped) ? mapped : item);
                 return copy;
             }
+            if (value is IDictionary)
+                return Activator.CreateInstance(value.GetType());
             return value;
         }
     }

@@ -125,12 +125,16 @@ public class ClassesTests : IDisposable
             Host.Get<UIInput>(form, Inputs[i]).value = values[i];
     }
 
+    // One add-class prefab, which the game list and My Classes both hold.
+    GameObject addClass;
     GameObject AddClassPrefab()
     {
-        GameObject prefab = StandIn.NewPrefab("AddNewClass");
-        On<Teacher_AddClass>(prefab, "ClassName_Input", Add<UIInput>(prefab.transform, "Name"),
-            "ClassType_Input", Picker<ClassTypeScrollpicker>(prefab.transform, "class_type", "ShouldTriggerClosedEvent", false));
-        return prefab;
+        if (addClass != null)
+            return addClass;
+        addClass = StandIn.NewPrefab("AddNewClass");
+        On<Teacher_AddClass>(addClass, "ClassName_Input", Add<UIInput>(addClass.transform, "Name"),
+            "ClassType_Input", Picker<ClassTypeScrollpicker>(addClass.transform, "class_type", "ShouldTriggerClosedEvent", false));
+        return addClass;
     }
 
     // The My Classes screen, opened from its button under "UI Root".
@@ -273,6 +277,18 @@ public class ClassesTests : IDisposable
         Assert.Equal("Robins", (string)created["name"]);
         Assert.Equal(2, (int)created["class_type_id"]);
         Assert.Equal(new[] { "Robins (" + created["id"] + ")" }, Rows(Open(classes)));
+        classes._instance.GetComponent<ScrollPicker>().OnCancel();
+
+        // A second class, from a new copy of the same form.
+        Opened<Teacher_MyClasses_Controller>().AddClass();
+        form = Opened<Teacher_AddClass>();
+        form.ClassName_Input.value = "Bluebirds";
+        Choose(form.ClassType_Input, "Math group");
+        form.AddNewClass();
+        Assert.True(Host.RunUntil(() => form == null));
+        JToken second = host.Call("GET", "/api/classes/", host.Token("room9", Password))["classes"].Last;
+        Assert.Equal(3, (int)second["class_type_id"]);
+        Assert.Equal(new[] { "Robins (" + created["id"] + ")", "Bluebirds (" + second["id"] + ")" }, Rows(Open(classes)));
     }
 
     [Fact]
@@ -322,6 +338,16 @@ public class ClassesTests : IDisposable
         Assert.Equal("Sam Ray", Names(kids.KidsTable).Single());
         Assert.Equal("You can add 4 more students.", kids.Message);
         Assert.Equal(4, (int)host.Call("GET", "/api/students/", host.Token("mom1", Password))["students"].Single()["grade"]["id"]);
+
+        // A second kid, from a new copy of the same form.
+        kids.AddKid_Button();
+        form = NewForm(kids.KidsTable);
+        Fill(form, "tia", "pw1", "Tia", "Ray");
+        Choose(form.Grade_Spicker, "1");
+        form.Save();
+        Assert.True(Host.RunUntil(() => Names(kids.KidsTable).Count == 2));
+        Assert.Equal("You can add 3 more students.", kids.Message);
+        Assert.Equal(5, (int)host.Call("GET", "/api/students/", host.Token("mom1", Password))["students"].Last["grade"]["id"]);
     }
 
     [Fact]
@@ -460,16 +486,27 @@ public class ClassesTests : IDisposable
         int ana = NewKid(token, "ana", "Ana", "Diaz", room);
         GameItemController card = GameCard("teacher4");
 
-        card.AssignAction();
-        Assignment_Controller panel = Opened<Assignment_Controller>();
+        // The class first, then the panel opened again from a new copy: the class again and herself.
+        Assignment_Controller panel = null;
+        for (int round = 0; round < 2; round++)
+        {
+            card.AssignAction();
+            panel = Opened<Assignment_Controller>();
+            Assert.True(panel.SelectClass.gameObject.activeSelf && panel.AssignToMyself.gameObject.activeSelf);
+            Choose(panel.SelectClass, "Room 4 (" + room + ")");
+            Assert.True(Host.RunUntil(() => panel.KidsGrid.transform.childCount == 2 && panel.KidsGrid.gameObject.activeSelf));
+            Assert.Equal(new[] { "Kim Lee", "Ana Diaz" }, panel.KidsGrid.GetComponentsInChildren<Assign_SelectItem>().Select(i => i.Name));
+            panel.SelectAll();
+            if (round == 0)
+            {
+                panel.AssignLO();
+                Assert.True(Host.RunUntil(() => !panel.gameObject.activeSelf));
+                Assert.False(card.AssignedPanel.activeSelf);
+            }
+        }
         DateTime now = DateTime.Now;
         Assert.Equal(now.ToString("MMM") + "/" + now.Day + "/" + now.Year, panel.DatePicker.ValueDate);
         Assert.Equal("Pets", panel.GameName);
-        Assert.True(panel.SelectClass.gameObject.activeSelf && panel.AssignToMyself.gameObject.activeSelf);
-        Choose(panel.SelectClass, "Room 4 (" + room + ")");
-        Assert.True(Host.RunUntil(() => panel.KidsGrid.transform.childCount == 2 && panel.KidsGrid.gameObject.activeSelf));
-        Assert.Equal(new[] { "Kim Lee", "Ana Diaz" }, panel.KidsGrid.GetComponentsInChildren<Assign_SelectItem>().Select(i => i.Name));
-        panel.SelectAll();
         panel.AssignToMyself.value = true;
         panel.TitleInput.value = "Read it";
         StandIn.Send(panel.DatePicker.gameObject, "OnClick");
@@ -482,7 +519,8 @@ public class ClassesTests : IDisposable
         panel.AssignLO();
         Assert.True(Host.RunUntil(() => !panel.gameObject.activeSelf));
 
-        JObject sent = JObject.Parse(host.Sent("POST /api/assignment/").Single().Split(new[] { ' ' }, 4)[3]);
+        Assert.Contains(" 201 ", host.Sent("POST /api/assignment/")[0]);
+        JObject sent = JObject.Parse(host.Sent("POST /api/assignment/")[1].Split(new[] { ' ' }, 4)[3]);
         Assert.Equal(card.Id, (string)sent["resource_id"]);
         Assert.Equal(kim + "," + ana + "," + Info.LoginData.id, (string)sent["user_ids"]);
         Assert.Equal("Read it", (string)sent["message"]);
