@@ -239,8 +239,8 @@ public class OpenScrollpicker : MonoBehaviour
     }
 
     /// <summary>
-    /// Only builds and selects when no instance exists yet; on an existing instance the call does
-    /// nothing.
+    /// Builds the picker when no instance exists yet; on every call selects the value and keeps it
+    /// in Value0.
     /// </summary>
     public virtual void SetValue(string value, int column = 0)
     {        
@@ -267,9 +267,9 @@ public class OpenScrollpicker : MonoBehaviour
 
             _scrollPicker = this._instance.GetComponent<ScrollPicker>();
             _scrollPicker.LoadScrollpicker(Localization.Get(Title), toSend, this);
-            _scrollPicker.SetValue(value, column);
-            this.Value0 = value;
         }
+        _scrollPicker.SetValue(value, column);
+        this.Value0 = value;
     }
 
 

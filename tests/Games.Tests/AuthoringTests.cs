@@ -252,10 +252,13 @@ public class AuthoringTests
     {
         using (Host host = new Host())
         {
-            uint id = NewGame(host, Author(host), "Old title");
+            string token = Author(host);
+            uint id = NewGame(host, token, "Old title");
+            uint spanish = NewGame(host, token, "Animales");
+            host.Call("POST", "/api/edit_resource/" + spanish + "/", token, null, "{\"title\":\"Animales\",\"description\":\"Granja\",\"language_id\":\"2\"}");
             Authoring s = SignIn(host);
 
-            GameItemController card = Cards(s).Single();
+            GameItemController card = Cards(s).Single(c => c.Title == "Old title");
             card.OpenSettings();
             Assert.Equal("Edit Game", s.Game.Title);
             Assert.True(s.Game.EditQuestionsButtons.activeSelf);
@@ -271,7 +274,15 @@ public class AuthoringTests
 
             string sent = host.Sent("/api/edit_resource/" + id + "/").Single();
             Assert.Contains("\"title\":\"New title\",\"description\":\"About Old title\",\"grade_id\":\"7\",\"subject_id\":\"2\",\"language_id\":\"1\"", sent);
-            Assert.Equal("New title", Cards(s).Single().Title);
+            Assert.Equal("New title", Cards(s).Single(c => c.Id == id.ToString()).Title);
+
+            // A second game, in the other language, keeps its own.
+            Cards(s).Single(c => c.Title == "Animales").OpenSettings();
+            Settle();
+            Assert.Equal("Spanish", s.Game.LanguageScrollpicker.Value0);
+            s.Game.SaveGameRequest();
+            Settle();
+            Assert.Contains("\"language_id\":\"2\"", host.Sent("/api/edit_resource/" + spanish + "/").Last());
         }
     }
 
