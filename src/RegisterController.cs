@@ -203,9 +203,10 @@ public class RegisterController : MonoBehaviour
             if (accessType != "student")
             {
                 // LoginData is changed before validation, so the shared profile shows the new
-                // names even when the request is refused or fails.
+                // names and e-mail even when the request is refused or fails.
                 info.first_name = FirstName_Input.value;
                 info.last_name = LastName_Input.value;
+                info.email = Email_Input.value;
 
                 if (string.IsNullOrEmpty(FirstName_Input.value) || string.IsNullOrEmpty(LastName_Input.value) ||
                     string.IsNullOrEmpty(Email_Input.value))
@@ -543,6 +544,7 @@ public class RegisterController : MonoBehaviour
 
 
         ValleRa.Instance.UpdateAccessToken(jwtInfo.access_token);
+        ValleRa.Instance.UpdateRefreshToken(jwtInfo.refresh_token);
 
         SybeNex.Events.Net.SuccessfulAuthentication();
         #endregion

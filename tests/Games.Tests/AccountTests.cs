@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using SybeNex;
 using UnityEngine;
@@ -121,6 +122,7 @@ public class AccountTests
     {
         using (Host host = new Host())
         {
+            host.Server.TokenLifetimeSeconds = 1;
             RegisterController form = RegisterForm(Host.Child(OpenLogin(host), "RegistrationPanel"));
             Assert.True(Host.RunUntil(() => form.Role_Input.Value0 != null));
             form.Role_Input.OnClick();
@@ -135,6 +137,13 @@ public class AccountTests
             Assert.Contains("group_id=3", host.Sent("/api/users_register/").Single());
             Assert.Equal("parent", Info.access);
             Assert.Equal("Lee", Info.LoginData.last_name);
+
+            // The sign-up's token expires: its refresh token gets a new one, and the waiting request goes out.
+            Thread.Sleep(1200);
+            int classes = host.Sent("/api/classes/").Count;
+            InformationEvents.RequestClassesAndKids();
+            Assert.True(Host.RunUntil(() => host.Sent("/api/classes/").Count > classes && host.Sent("/api/classes/").Last().Contains(" 200 ")));
+            Assert.All(host.Sent("grant_type=refresh_token"), r => Assert.Contains(" 200 ", r));
 
             // The next start: the engine starts over on the same data folder.
             StandIn.Reset();
@@ -235,6 +244,7 @@ public class AccountTests
             Assert.False(form.Password_Input.gameObject.activeSelf);
             Assert.False(form.Role_Input.gameObject.activeSelf);
             form.FirstName_Input.value = "Tina";
+            form.Email_Input.value = "tina@example.com";
             GraphicsBankEvents.ImageConfirmed(Image(6));
             form.Register();
 
@@ -242,10 +252,13 @@ public class AccountTests
             Assert.Contains("\"firstname\":\"Tina\"", host.Sent("/api/edit_user_profile/").Single().Replace(" ", ""));
             JToken me = host.Call("GET", "/api/users_info/", host.Token("teacher1", "Secret1"));
             Assert.Equal("Tina", (string)me["first_name"]);
+            Assert.Equal("tina@example.com", (string)me["email"]);
             Assert.EndsWith(".png", (string)me["avatar"]);
             Assert.Equal((string)me["avatar"], Globals.GetAvatarUrl());
             Assert.Equal("Tina", Info.LoginData.first_name);
             Assert.Equal("Secret1", Globals.GetPassword());
+            StandIn.Send(button.gameObject, "OnClick");
+            Assert.Equal("tina@example.com", root.GetComponentInChildren<RegisterController>().Email_Input.value);
         }
     }
 
