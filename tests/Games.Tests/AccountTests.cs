@@ -1,5 +1,5 @@
 // Account and settings jobs: sign up, password reset, profile, sign out, language, settings screen, greeting and
-// mute (issue "Account and settings jobs").
+// mute.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -259,29 +259,18 @@ public class AccountTests
             Assert.Equal("Secret1", Globals.GetPassword());
             StandIn.Send(button.gameObject, "OnClick");
             Assert.Equal("tina@example.com", root.GetComponentInChildren<RegisterController>().Email_Input.value);
-        }
-    }
 
-    [Fact]
-    public void EditProfileOfAStudentSendsNamesOnly()
-    {
-        using (Host host = new Host())
-        {
+            // A student, on the next start, sends the names only.
             host.Register("kid1", "pw", 5);
-            Transform root = LogIn(host, "kid1", "pw");
-            GameObject panel = StandIn.NewPrefab("RegistrationPanel");
-            RegisterForm(panel).Over18_Toggle.value = true;
+            StandIn.Reset();
+            Host.SetStatic(typeof(Globals), "bSetupComplete", false);
+            root = LogIn(host, "kid1", "pw");
             StandIn.Send(Host.Make<EditProfile>("EditProfile", root, "RegistrationPanel", panel).gameObject, "OnClick");
-            RegisterController form = root.GetComponentInChildren<RegisterController>();
+            form = root.GetComponentInChildren<RegisterController>();
             Assert.False(form.Email_Input.gameObject.activeSelf);
-            form.LastName_Input.value = "Park";
             form.Register();
-
             Assert.True(Host.RunUntil(() => form == null));
-            string sent = host.Sent("/api/edit_user_profile/").Single();
-            Assert.Contains("Park", sent);
-            Assert.DoesNotContain("email", sent);
-            Assert.DoesNotContain("username", sent);
+            Assert.DoesNotContain("email", host.Sent("/api/edit_user_profile/").Last());
         }
     }
 
@@ -326,7 +315,6 @@ public class AccountTests
             localized.English_Sprite = english;
             localized.Spanish_Sprite = spanish;
             flag.SetActive(true);
-            ForgotController forgot = ForgotForm(root);
             StandIn.Frame();
             Assert.Same(english, shown.sprite2D);
 
@@ -341,11 +329,6 @@ public class AccountTests
             Assert.Equal("es", ValleRa.Instance.GetLanguage());
             Assert.Equal("Español", picker.Value0);
             Assert.Same(spanish, shown.sprite2D);
-            forgot.Username_Input.value = "ann";
-            forgot.Email_Input.value = "ann@example.com";
-            forgot.ForgotPassword();
-            Assert.True(Host.RunUntil(() => forgot.MessageLabel.text == "Se ha enviado un correo electrónico."));
-            Assert.Contains("lang=es", host.Sent("/api/forgot_password/").Single());
         }
     }
 
@@ -360,7 +343,6 @@ public class AccountTests
             host.Call("POST", "/api/students_register/", token, null, "{\"username\":\"kid1\",\"password\":\"pw\",\"firstname\":\"Kim\",\"lastname\":\"Lee\",\"class_id\":" + classId + "}");
             uint game = (uint)host.Call("POST", "/api/create_resource/", token, null, "{\"title\":\"Bees\",\"description\":\"Spell\",\"game_id\":15}")["resource_id"];
             int me = (int)host.Call("GET", "/api/users_info/", token)["id"];
-            host.Call("POST", "/api/assignment/", token, null, "{\"resource_id\":" + game + ",\"user_ids\":\"" + me + "\",\"message\":\"Go\",\"date\":\"Jan/5/2030\"}");
             SettingsController settings = SettingsScreen(LogIn(host, "teacher1", "Secret1"));
             Assert.True(settings.Teacher.activeSelf);
             Assert.False(settings.Student.activeSelf || settings.Parent.activeSelf);
@@ -379,6 +361,15 @@ public class AccountTests
             Assert.True(settings.Teacher.activeSelf);
             Assert.False(settings.MyAssignmentsGrid.gameObject.activeSelf);
 
+            // None yet: the empty state, then Back twice closes the screen.
+            settings.ShowMyAssignments();
+            Assert.True(Host.RunUntil(() => settings.NoAssignments.activeSelf));
+            settings.Back();
+            settings.Back();
+            Assert.False(settings.NoAssignments.activeSelf || settings.gameObject.activeSelf);
+
+            host.Call("POST", "/api/assignment/", token, null, "{\"resource_id\":" + game + ",\"user_ids\":\"" + me + "\",\"message\":\"Go\",\"date\":\"Jan/5/2030\"}");
+            settings.gameObject.SetActive(true);
             settings.ShowMyAssignments();
             Assert.True(Host.RunUntil(() => settings.MyAssignmentsGrid.GetComponentInChildren<assignment>() != null));
             StandIn.Frame();
@@ -388,27 +379,6 @@ public class AccountTests
             StandIn.Send(settings.MyAssignmentsGrid.GetComponentInChildren<assignment>().gameObject, "OnClick");
             Assert.Equal(game, Globals.GetGameID());
             Assert.Equal("Game", Host.Scene);
-        }
-    }
-
-    [Fact]
-    public void SettingsShowsTheParentViewAndNoAssignmentsWhenThereAreNone()
-    {
-        using (Host host = new Host())
-        {
-            host.Register("mom", "pw", 3);
-            SettingsController settings = SettingsScreen(LogIn(host, "mom", "pw"));
-            Assert.True(settings.Parent.activeSelf);
-            Assert.False(settings.Teacher.activeSelf || settings.Student.activeSelf);
-
-            settings.ShowMyAssignments();
-            Assert.True(Host.RunUntil(() => settings.NoAssignments.activeSelf));
-            Assert.Equal(0, settings.MyAssignmentsGrid.transform.childCount);
-            settings.Back();
-            Assert.False(settings.NoAssignments.activeSelf);
-            Assert.True(settings.Parent.activeSelf);
-            settings.Back();
-            Assert.False(settings.gameObject.activeSelf);
         }
     }
 

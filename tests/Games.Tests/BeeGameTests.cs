@@ -1,4 +1,4 @@
-// 04_Game, the bee spelling game (issue "The games in 04_Game"): QuaviRex.GameInit starts it, GameController,
+// 04_Game, the bee spelling game: QuaviRex.GameInit starts it, GameController,
 // MainBee, FollowerBee, Wasp and PauseMenuController play it, QuaviRex.UIController and GuestUserUIHandler end it.
 using System.Collections.Generic;
 using System.Linq;

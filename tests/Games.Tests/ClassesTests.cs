@@ -1,5 +1,5 @@
-// 03_Gamelist: classes, kids, the scroll pickers and assigning a game (issue "Classes, kids, scroll pickers and
-// assigning a game"). Each test signs in through 01_Start, builds what the scene and its prefabs hold, and clicks.
+// 03_Gamelist: classes, kids, the scroll pickers and assigning a game. Each test signs in through 01_Start,
+// builds what the scene and its prefabs hold, and clicks.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// 03_Gamelist's jobs (issue "Game list jobs"): games are set up on the stand-in server through its API, the
+// 03_Gamelist's jobs: games are set up on the stand-in server through its API, the
 // jobs run through the project's own code on the scene built here as 03_Gamelist would hold it.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// 04_Game: the balloon quiz, hangman and the game's own login screen (issue "The games in 04_Game", jobs 4-6).
+// 04_Game: the balloon quiz, hangman and the game's own login screen.
 // Each game and its questions are made through the server API, as CreateGameController and CreateQuestionsController
 // send them; the player arrives through the 01_Start login and a card's click (the game id), then the test builds
 // the 04_Game scene as it would hold the game.

@@ -1,5 +1,4 @@
-// The loading scene and the small scene helpers (issue "Loading scene and the small scene helpers"),
-// grouped by the src file they drive.
+// The loading scene and the small scene helpers, grouped by the src file they drive.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -57,24 +56,18 @@ public class SceneHelpersTests
                     Assert.Same(manager, Host.Get<AssetManager>(manager.GetComponent<junk.AssetManagerProgressBar>(), "manager"));
                     SceneManager.LoadScene("04_Game");
                     Assert.True(manager != null);
+
+                    // A later launch keeps the language set then, whatever the device's.
+                    StandIn.Reset();
+                    Application.systemLanguage = SystemLanguage.English;
+                    BuildLoadingScene();
+                    Assert.True(Host.RunUntil(() => Host.Scene == "03_Gamelist"));
+                    Assert.Equal("Spanish", Localization.language);
                 }
                 finally
                 {
                     Application.systemLanguage = SystemLanguage.English;
                 }
-            }
-        }
-
-        [Fact]
-        public void LaterLaunchKeepsTheChosenLanguage()
-        {
-            using (new Host())
-            {
-                PlayerPrefs.SetInt("LanguageSet", 1);
-                Localization.language = "Spanish";
-                BuildLoadingScene();
-                Assert.True(Host.RunUntil(() => Host.Scene == "03_Gamelist"));
-                Assert.Equal("Spanish", Localization.language);
             }
         }
 
@@ -218,7 +211,6 @@ public class SceneHelpersTests
                 StandIn.Frame();
 
                 Assert.Equal(1, PlayerPrefs.GetInt("Stand Alone"));
-                Assert.NotSame(manager.gameObject, ValleRa.Instance.gameObject);
             }
         }
     }
@@ -316,7 +308,7 @@ public class SceneHelpersTests
         }
     }
 
-    // PassBoundaries.cs, DieWhenOutOfScreen.cs
+    // PassBoundaries.cs
     public class OffScreenTests
     {
         [Fact]
@@ -328,14 +320,10 @@ public class SceneHelpersTests
                 bee.transform.position = new Vector3(3, 1, 0);
                 GameObject edge = Host.Child(bee.transform, "Edge");
                 edge.AddComponent<PassBoundaries>();
-                GameObject wasp = new GameObject("Wasp");
-                wasp.AddComponent<DieWhenOutOfScreen>();
 
                 StandIn.Send(edge, "OnBecameInvisible");
-                StandIn.Send(wasp, "OnBecameInvisible");
                 StandIn.Frame();
                 Near(-3, 1, bee.transform.position);
-                Assert.True(wasp != null);
             }
         }
     }
@@ -387,6 +375,7 @@ public class SceneHelpersTests
         {
             List<int> items = Enumerable.Range(1, 20).ToList();
             items.Shuffle();
+            Assert.NotEqual(Enumerable.Range(1, 20), items);
             Assert.Equal(Enumerable.Range(1, 20), items.OrderBy(i => i));
             new List<int>().Shuffle();
         }

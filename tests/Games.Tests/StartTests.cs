@@ -1,4 +1,4 @@
-// 01_Start: the splash logs in with the stored credentials (issue "Build, CI, README and the start").
+// 01_Start: the splash logs in with the stored credentials.
 using System.Linq;
 using System.Threading;
 using SybeNex;
