@@ -1,11 +1,12 @@
-// GuestUserUIHandler: the 04_Game scene component that handles the shared guest account. After the
-// game's login it notes whether the signed-in user is the guest (InformationController.isGuest,
-// which the end screen and UIButtonTurnOff read); at game end it shuts the guest out of what needs
-// an account.
 using UnityEngine;
 using UnityEngine.UI;
 using QuaviRex;
 
+/// <summary>
+/// The 04_Game scene component for the shared guest account: it notes whether the signed-in user
+/// is the guest (InformationController.isGuest) and at game end shuts the guest out of what needs
+/// an account.
+/// </summary>
 public class GuestUserUIHandler : MonoBehaviour
 {
     // The account SplashController also treats as the guest.

@@ -1,9 +1,10 @@
-// ScrollPicker: the NGUI picker panel that OpenScrollpicker fills (its Scrollpicker prefab): one
-// column a list of texts, one selected text a column. Confirm hands the choice back to the owner
-// (HidePanel), cancel closes it unsaved (DontSave); the owner shows the same panel again later.
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The NGUI picker panel that OpenScrollpicker fills: one column a list of texts, one selected
+/// text a column. Confirm hands the choice back to the owner, cancel closes it unsaved.
+/// </summary>
 public class ScrollPicker : MonoBehaviour
 {
     OpenScrollpicker _owner;

@@ -1,9 +1,10 @@
-// Timer: the countdown of a game question (GameUI.Bf_Timer). It counts down on the game loop's
-// clock, calls back once when the time runs out, and shows the time left in the UILabel of its
-// object when there is one.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// The countdown of a game question (GameUI.Bf_Timer): it calls back once when the time runs out
+/// and shows the time left in the UILabel of its object, if any.
+/// </summary>
 public class Timer : MonoBehaviour
 {
     /// <summary>

@@ -1,9 +1,10 @@
-// Midelio.BFEventsGameFlow: the game-flow event hub; Back() tells the open panel to close
-// (EditProfile closes the registration panel it opened).
 using System;
 
 namespace Midelio
 {
+    /// <summary>
+    /// The game-flow event hub; Back() tells the open panel to close.
+    /// </summary>
     public static class BFEventsGameFlow
     {
         /// <summary>

@@ -1,10 +1,11 @@
-// Midelio.BFHelpers: scene loading for the loading scene (AssetManagerChangeScene), with the
-// project's spinner shown while the next scene comes up.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Midelio
 {
+    /// <summary>
+    /// Scene loading for the loading scene, with the spinner shown while the next scene comes up.
+    /// </summary>
     public class BFHelpers : Singleton<BFHelpers>
     {
         /// <summary>

@@ -1,9 +1,11 @@
-// Midelio.Singleton<T>: the component singleton of the Midelio parts (InformationController,
-// AssetManager, BFHelpers): found in the scene or created on first use, kept across scene loads.
 using UnityEngine;
 
 namespace Midelio
 {
+    /// <summary>
+    /// The component singleton of the Midelio parts: found in the scene or created on first use,
+    /// kept across scene loads.
+    /// </summary>
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         static T _instance;

@@ -1,6 +1,8 @@
-// QuaviRex.ServerName: which of its three servers QuaviRex.WebAPI talks to (its serialized setting).
 namespace QuaviRex
 {
+    /// <summary>
+    /// Which server QuaviRex.WebAPI talks to (its serialized setting).
+    /// </summary>
     public enum ServerName
     {
         Live,

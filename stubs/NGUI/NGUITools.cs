@@ -1,6 +1,6 @@
 // Stand-in for NGUI's NGUITools (Tasharen): adding, destroying and finding objects in the hierarchy.
-// Destroy and DestroyChildren detach objects from their parent first, as NGUI does in play mode, so a
-// Reposition right after no longer counts them although Unity destroys them at the end of the frame.
+// Destroy and DestroyChildren take an object off its parent before destroying it, so a Reposition in the
+// same frame leaves it out.
 using System.Collections.Generic;
 using UnityEngine;
 

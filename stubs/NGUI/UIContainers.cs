@@ -30,7 +30,7 @@ public abstract class UIWidgetContainer : MonoBehaviour
 
 public class UIGrid : UIWidgetContainer
 {
-    private bool mReposition;
+    private bool due;
 
     public bool repositionNow
     {
@@ -38,7 +38,7 @@ public class UIGrid : UIWidgetContainer
         {
             if (value)
             {
-                mReposition = true;
+                due = true;
                 enabled = true;
             }
         }
@@ -51,7 +51,7 @@ public class UIGrid : UIWidgetContainer
 
     private void Update()
     {
-        if (mReposition)
+        if (due)
             Reposition();
     }
 
@@ -62,7 +62,7 @@ public class UIGrid : UIWidgetContainer
 
     public virtual void Reposition()
     {
-        mReposition = false;
+        due = false;
         LayOutColumn(GetChildList());
     }
 }
@@ -71,7 +71,7 @@ public class UITable : UIWidgetContainer
 {
     public Comparison<Transform> onCustomSort;
 
-    private bool mReposition;
+    private bool due;
 
     public bool repositionNow
     {
@@ -79,7 +79,7 @@ public class UITable : UIWidgetContainer
         {
             if (value)
             {
-                mReposition = true;
+                due = true;
                 enabled = true;
             }
         }
@@ -92,13 +92,13 @@ public class UITable : UIWidgetContainer
 
     private void Update()
     {
-        if (mReposition)
+        if (due)
             Reposition();
     }
 
     public void Reposition()
     {
-        mReposition = false;
+        due = false;
         List<Transform> list = ActiveChildren(transform);
         if (onCustomSort != null)
             list.Sort(onCustomSort);

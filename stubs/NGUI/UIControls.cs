@@ -4,18 +4,18 @@ using UnityEngine;
 
 public class UIToggle : UIWidgetContainer
 {
-    private bool mIsActive;
+    private bool isOn;
 
     public bool value
     {
-        get { return mIsActive; }
+        get { return isOn; }
         set { Set(value, true); }
     }
 
-    // notify: NGUI would call the inspector's onChange listeners; the stand-in has none.
+    // notify: nothing listens in the stand-in.
     public void Set(bool state, bool notify = true)
     {
-        mIsActive = state;
+        isOn = state;
     }
 }
 
@@ -27,10 +27,9 @@ public class UIButtonColor : UIWidgetContainer
         Disabled = 3,
     }
 
-    public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+    public Color disabledColor;
 
-    private Color mDefaultColor;
-    private bool mHasDefault;
+    private Color? ownColor;
 
     // Tints the widget on this object: disabledColor when Disabled, its own first colour otherwise.
     public virtual void SetState(State state, bool instant)
@@ -38,32 +37,29 @@ public class UIButtonColor : UIWidgetContainer
         UIWidget widget = GetComponent<UIWidget>();
         if (widget == null)
             return;
-        if (!mHasDefault)
-        {
-            mDefaultColor = widget.color;
-            mHasDefault = true;
-        }
-        widget.color = state == State.Disabled ? disabledColor : mDefaultColor;
+        if (ownColor == null)
+            ownColor = widget.color;
+        widget.color = state == State.Disabled ? disabledColor : ownColor.Value;
     }
 }
 
 public class UIButton : UIButtonColor
 {
-    private bool mEnabled = true;
+    private bool turnedOn = true;
 
     // false also disables the object's collider, so the button takes no more clicks.
     public bool isEnabled
     {
         get
         {
-            if (!enabled || !mEnabled)
+            if (!enabled || !turnedOn)
                 return false;
             Collider col = GetComponent<Collider>();
             return col == null || col.enabled;
         }
         set
         {
-            mEnabled = value;
+            turnedOn = value;
             Collider col = GetComponent<Collider>();
             if (col != null)
                 col.enabled = value;
@@ -81,9 +77,9 @@ public class UIInput : MonoBehaviour
 
     public Validation validation = Validation.None;
 
-    private string mValue = "";
+    private string typed = "";
 
-    public string value { get { return mValue; } set { mValue = value ?? ""; } }
+    public string value { get { return typed; } set { typed = value ?? ""; } }
 
-    public string text { get { return mValue; } set { mValue = value ?? ""; } }
+    public string text { get { return typed; } set { typed = value ?? ""; } }
 }

@@ -5,11 +5,11 @@ using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
 {
-    private Vector3 mStart;
+    private Vector3 home;
 
     private void Awake()
     {
-        mStart = transform.localPosition;
+        home = transform.localPosition;
     }
 
     public void ResetPosition()
@@ -17,7 +17,7 @@ public class UIScrollView : MonoBehaviour
         SpringPanel spring = GetComponent<SpringPanel>();
         if (spring != null)
             spring.enabled = false;
-        transform.localPosition = mStart;
+        transform.localPosition = home;
     }
 }
 

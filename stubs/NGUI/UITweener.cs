@@ -1,14 +1,14 @@
 // Stand-in for NGUI's tweens (Tasharen): UITweener and TweenAlpha.
 // A tween plays only after PlayForward/PlayReverse: its factor moves toward 1 or 0 by Time.deltaTime / duration
-// each Update (the frame loop's clock); when it arrives the tween disables itself, as NGUI's does.
+// each Update (the frame loop's clock); when it arrives the tween disables itself.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
     public float duration = 1f;
 
-    private float mFactor;
-    private int mDirection;
+    private float at;
+    private int heading;
 
     public void PlayForward()
     {
@@ -22,20 +22,20 @@ public abstract class UITweener : MonoBehaviour
 
     private void Play(int direction)
     {
-        mDirection = direction;
+        heading = direction;
         enabled = true;
     }
 
     private void Update()
     {
-        if (mDirection == 0)
+        if (heading == 0)
             return;
         float step = duration > 0f ? Time.deltaTime / duration : 1f;
-        mFactor = System.Math.Max(0f, System.Math.Min(1f, mFactor + step * mDirection));
-        OnUpdate(mFactor);
-        if ((mDirection > 0 && mFactor >= 1f) || (mDirection < 0 && mFactor <= 0f))
+        at = System.Math.Max(0f, System.Math.Min(1f, at + step * heading));
+        OnUpdate(at);
+        if ((heading > 0 && at >= 1f) || (heading < 0 && at <= 0f))
         {
-            mDirection = 0;
+            heading = 0;
             enabled = false;
         }
     }

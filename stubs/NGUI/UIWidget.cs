@@ -17,9 +17,8 @@ public class UIWidget : UIRect
 
     public AspectRatioSource keepAspectRatio = AspectRatioSource.Free;
 
-    private int mWidth = 100;
-    private int mHeight = 100;
-    private float mAspect = 1f;
+    private int sizeX, sizeY;
+    private float proportion;
 
     public Color color { get; set; } = Color.white;
 
@@ -32,12 +31,12 @@ public class UIWidget : UIRect
     // With the ratio locked, the side that is set drives the other; while free, the ratio follows the sides.
     public int width
     {
-        get { return mWidth; }
+        get { return sizeX; }
         set
         {
-            mWidth = value;
+            sizeX = value;
             if (keepAspectRatio != AspectRatioSource.Free)
-                mHeight = (int)System.Math.Round(value / mAspect);
+                sizeY = (int)System.Math.Round(value / proportion);
             else
                 UpdateAspect();
         }
@@ -45,12 +44,12 @@ public class UIWidget : UIRect
 
     public int height
     {
-        get { return mHeight; }
+        get { return sizeY; }
         set
         {
-            mHeight = value;
+            sizeY = value;
             if (keepAspectRatio != AspectRatioSource.Free)
-                mWidth = (int)System.Math.Round(value * mAspect);
+                sizeX = (int)System.Math.Round(value * proportion);
             else
                 UpdateAspect();
         }
@@ -59,15 +58,15 @@ public class UIWidget : UIRect
     // Sets both sides as given (pixel-perfect size) and takes their ratio.
     internal void SetNativeSize(int w, int h)
     {
-        mWidth = w;
-        mHeight = h;
+        sizeX = w;
+        sizeY = h;
         UpdateAspect();
     }
 
     private void UpdateAspect()
     {
-        if (mWidth > 0 && mHeight > 0)
-            mAspect = (float)mWidth / mHeight;
+        if (sizeX > 0 && sizeY > 0)
+            proportion = (float)sizeX / sizeY;
     }
 }
 
@@ -94,11 +93,11 @@ public class UITexture : UIBasicSprite
 
 public class UILabel : UIWidget
 {
-    private string mText = "";
+    private string shown = "";
 
     public string text
     {
-        get { return mText; }
-        set { mText = value ?? ""; }
+        get { return shown; }
+        set { shown = value ?? ""; }
     }
 }

@@ -31,7 +31,7 @@ namespace UnityEngine
                 filename = filename.Replace('\\', '/');
             string path = Path.Combine(persistentDataPath, filename);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllBytes(path, StandInPng.Blank(Screen.width, Screen.height));
+            File.WriteAllBytes(path, Png.Blank(Screen.width, Screen.height));
         }
     }
 }

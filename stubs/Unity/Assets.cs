@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine
@@ -28,7 +27,7 @@ namespace UnityEngine
 
         public byte[] EncodeToPNG()
         {
-            return StandInPng.Blank(width, height);
+            return Png.Blank(width, height);
         }
 
         // Unity gives an 8x8 texture for bytes it cannot decode.
@@ -76,77 +75,6 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite { tex = texture };
-        }
-    }
-
-    // A real PNG (RGB, all white) written with a zlib stream and CRC-32.
-    internal static class StandInPng
-    {
-        static uint[] crcTable;
-
-        internal static byte[] Blank(int width, int height)
-        {
-            width = Math.Max(1, width);
-            height = Math.Max(1, height);
-            MemoryStream png = new MemoryStream();
-            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
-            byte[] header = new byte[13];
-            PutInt(header, 0, width);
-            PutInt(header, 4, height);
-            header[8] = 8;
-            header[9] = 2;
-            Chunk(png, "IHDR", header);
-            MemoryStream pixels = new MemoryStream();
-            using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Optimal, true))
-            {
-                byte[] row = new byte[1 + width * 3];
-                for (int i = 1; i < row.Length; i++)
-                    row[i] = 0xFF;
-                for (int y = 0; y < height; y++)
-                    z.Write(row, 0, row.Length);
-            }
-            Chunk(png, "IDAT", pixels.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void PutInt(byte[] buffer, int offset, int value)
-        {
-            buffer[offset] = (byte)(value >> 24);
-            buffer[offset + 1] = (byte)(value >> 16);
-            buffer[offset + 2] = (byte)(value >> 8);
-            buffer[offset + 3] = (byte)value;
-        }
-
-        static void Chunk(Stream output, string type, byte[] data)
-        {
-            byte[] chunk = new byte[12 + data.Length];
-            PutInt(chunk, 0, data.Length);
-            for (int i = 0; i < 4; i++)
-                chunk[4 + i] = (byte)type[i];
-            Buffer.BlockCopy(data, 0, chunk, 8, data.Length);
-            PutInt(chunk, 8 + data.Length, (int)Crc(chunk, 4, 4 + data.Length));
-            output.Write(chunk, 0, chunk.Length);
-        }
-
-        static uint Crc(byte[] data, int offset, int count)
-        {
-            if (crcTable == null)
-            {
-                uint[] table = new uint[256];
-                for (uint n = 0; n < 256; n++)
-                {
-                    uint c = n;
-                    for (int k = 0; k < 8; k++)
-                        c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    table[n] = c;
-                }
-                crcTable = table;
-            }
-            uint crc = 0xFFFFFFFFu;
-            for (int i = offset; i < offset + count; i++)
-                crc = crcTable[(crc ^ data[i]) & 0xFF] ^ (crc >> 8);
-            return crc ^ 0xFFFFFFFFu;
         }
     }
 

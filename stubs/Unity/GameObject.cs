@@ -207,7 +207,7 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             if (index < 0 || index >= children.Count)
-                throw new ArgumentOutOfRangeException("index", "Transform child out of bounds");
+                throw new ArgumentOutOfRangeException("index");
             return children[index];
         }
 

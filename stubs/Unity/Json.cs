@@ -68,10 +68,10 @@ namespace UnityEngine
             }
             catch (JsonReaderException e)
             {
-                throw new ArgumentException("JSON parse error: " + e.Message);
+                throw new ArgumentException("Bad JSON: " + e.Message);
             }
             if (!(token is JObject))
-                throw new ArgumentException("JSON must represent an object type.");
+                throw new ArgumentException("JSON is not an object");
             using (JsonReader reader = token.CreateReader())
             {
                 serializer.Populate(reader, target);

@@ -154,10 +154,8 @@ namespace UnityEngine
 
         public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
         {
-            float d = Math.Min(Math.Abs(Dot(from, to)), 1f);
-            float angle = d > 0.999999f ? 0f : (float)(Math.Acos(d) * 2.0 * 180.0 / Math.PI);
-            if (angle == 0f) return to;
-            return Slerp(from, to, Math.Min(1f, maxDegreesDelta / angle));
+            float angle = (float)(Math.Acos(Math.Min(Math.Abs(Dot(from, to)), 1f)) * 360.0 / Math.PI);
+            return angle <= maxDegreesDelta ? to : Slerp(from, to, maxDegreesDelta / angle);
         }
 
         static Quaternion Slerp(Quaternion a, Quaternion b, float t)
@@ -180,7 +178,7 @@ namespace UnityEngine
             return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
         }
 
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 0.999999f; }
+        public static bool operator ==(Quaternion lhs, Quaternion rhs) { return lhs.Equals(rhs); }
         public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
 
         public override bool Equals(object other)
@@ -190,10 +188,7 @@ namespace UnityEngine
             return x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
         }
 
-        public override int GetHashCode()
-        {
-            return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        }
+        public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
     }
 
     // Nothing reads a rect's values (Sprite.Create keeps the whole texture).

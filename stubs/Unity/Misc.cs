@@ -135,8 +135,7 @@ namespace UnityEngine
     public enum ScreenOrientation
     {
         Portrait = 1,
-        LandscapeLeft = 3,
-        AutoRotation = 5
+        LandscapeLeft = 3
     }
 
     public static class Screen
@@ -156,7 +155,7 @@ namespace UnityEngine
             width = 1024;
             height = 768;
             autorotateToLandscapeLeft = autorotateToLandscapeRight = autorotateToPortrait = autorotateToPortraitUpsideDown = true;
-            orientation = ScreenOrientation.AutoRotation;
+            orientation = 0;
             sleepTimeout = -2;
         }
     }

@@ -27,7 +27,7 @@ namespace UnityEngine
             if (routine == null) return null;
             if (go == null || destroyed || go.prefab || !go.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine: '" + name + "' is not active");
                 return null;
             }
             Coroutine co = new Coroutine();
@@ -44,7 +44,7 @@ namespace UnityEngine
             IEnumerator routine = m == null ? null : StandIn.Call(this, m, null) as IEnumerator;
             if (routine == null)
             {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                Debug.LogError("StartCoroutine: no coroutine " + methodName);
                 return null;
             }
             return StartCoroutine(routine);

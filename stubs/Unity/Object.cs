@@ -74,7 +74,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (IsNull(original))
-                throw new ArgumentException("The Object you want to instantiate is null.");
+                throw new ArgumentException("Instantiate: original is null");
             GameObject source = original as GameObject;
             if (source == null && original is Component) source = ((Component)(Object)original).go;
             if (source == null)

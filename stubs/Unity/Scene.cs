@@ -39,7 +39,7 @@ namespace UnityEngine.SceneManagement
         {
             if (sceneBuildIndex < 0 || sceneBuildIndex >= BuildList.Length)
             {
-                Debug.LogError("Cannot load scene: Invalid scene with build index: " + sceneBuildIndex);
+                Debug.LogError("LoadScene: no scene at index " + sceneBuildIndex);
                 return;
             }
             Request(sceneBuildIndex);
@@ -59,7 +59,7 @@ namespace UnityEngine.SceneManagement
         {
             int index = Array.IndexOf(BuildList, sceneName);
             if (index < 0)
-                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
+                Debug.LogError("LoadScene: no scene named " + sceneName);
             return index;
         }
 

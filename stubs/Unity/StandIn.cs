@@ -108,7 +108,6 @@ namespace UnityEngine
 
         public static GameObject NewPrefab(string name) { return new GameObject(name, true); }
         public static void PressKey(KeyCode key) { Input.StandInPress(key); }
-        public static void SetMouseButton(int button, bool down) { Input.StandInMouse(button, down); }
 
         public static void Send(GameObject go, string message, object arg = null)
         {
@@ -127,7 +126,7 @@ namespace UnityEngine
                     Call(c, m, m.GetParameters().Length == 1 ? new object[] { arg } : null);
                 }
             }
-            if (!received) Debug.LogError("SendMessage " + message + " has no receiver!");
+            if (!received) Debug.LogError("SendMessage " + message + ": nothing takes it");
         }
 
         // --- lifecycle ---
@@ -197,7 +196,7 @@ namespace UnityEngine
             if (ReferenceEquals(obj, null) || obj.destroyed || obj.dying) return;
             GameObject go = obj as GameObject;
             Component comp = obj as Component;
-            if (comp is Transform) Debug.LogError("Can't destroy Transform component of '" + comp.name + "'. Destroy the game object instead.");
+            if (comp is Transform) Debug.LogError("Destroy: '" + comp.name + "' is a Transform");
             if (comp is Transform || (go == null && comp == null))
             {
                 obj.destroyed = comp == null;
@@ -298,7 +297,7 @@ namespace UnityEngine
                 if (t.owner.destroyed) continue;
                 MethodInfo m = FindMethod(t.owner.GetType(), t.method, false);
                 if (m != null) Call(t.owner, m, null);
-                else Debug.LogError("Trying to Invoke method: " + t.owner.GetType().Name + "." + t.method + " couldn't be called.");
+                else Debug.LogError("Invoke: no method " + t.owner.GetType().Name + "." + t.method);
             }
         }
 
@@ -403,11 +402,8 @@ namespace UnityEngine
         static HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
         static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
-        static HashSet<int> buttons = new HashSet<int>();
-
         public static Vector3 mousePosition { get; set; }
-        public static bool GetMouseButton(int button) { return buttons.Contains(button); }
-        internal static void StandInMouse(int button, bool down) { if (down) buttons.Add(button); else buttons.Remove(button); }
+        public static bool GetMouseButton(int button) { return false; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
         internal static void StandInPress(KeyCode key) { nextKeys.Add(key); }
@@ -418,7 +414,6 @@ namespace UnityEngine
         {
             keys.Clear();
             nextKeys.Clear();
-            buttons.Clear();
             mousePosition = Vector3.zero;
         }
     }

@@ -1,10 +1,11 @@
-// SybeNex.Models: the account data of the platform API (token, user info, user groups, approvers),
-// filled by JsonUtility; field names are the JSON keys.
 using System;
 using System.Collections.Generic;
 
 namespace SybeNex.Models
 {
+	/// <summary>
+	/// The login token. The models here are filled by JsonUtility; field names are the JSON keys.
+	/// </summary>
 	[Serializable]
 	public class OAuth
 	{

@@ -1,10 +1,11 @@
-// SybeNex.Models: classes, class types and kids (students) of the platform API, filled by
-// JsonUtility; field names are the JSON keys.
 using System;
 using System.Collections.Generic;
 
 namespace SybeNex.Models
 {
+	/// <summary>
+	/// The classes reply. The models here are filled by JsonUtility; field names are the JSON keys.
+	/// </summary>
 	[Serializable]
 	public class ClassListData
 	{

@@ -1,12 +1,11 @@
-// SybeNex.Models: games (resources), their questions and answers, lists of games, scores and
-// comments of the platform API, filled by JsonUtility; field names are the JSON keys.
 using System;
 using System.Collections.Generic;
 
 namespace SybeNex.Models
 {
 	/// <summary>
-	/// One game as the search, review queue and assignment lists give it.
+	/// One game as the search, review queue and assignment lists give it. The models here are
+	/// filled by JsonUtility; field names are the JSON keys.
 	/// </summary>
 	[Serializable]
 	public class SearchGameData

@@ -1,11 +1,12 @@
-// SybeNex.Models: the reference lists of the platform API (grade subjects, benchmarks and their
-// levels, graphics bank categories and images), filled by JsonUtility or GeniusJSON; field names
-// are the JSON keys.
 using System;
 using System.Collections.Generic;
 
 namespace SybeNex.Models
 {
+	/// <summary>
+	/// A grade's subject. The models here are filled by JsonUtility or GeniusJSON; field names are the
+	/// JSON keys.
+	/// </summary>
 	[Serializable]
 	public class UserGradeSubjects
 	{

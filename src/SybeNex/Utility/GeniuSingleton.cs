@@ -1,10 +1,11 @@
-// SybeNex.Utility.GeniuSingleton<T>: the component singleton of SybeNex (WebAPI, ValleRa). The one
-// instance is kept in PrisaLio<T>.s_Instance, so GeniuSingleton<T>.Instance, PrisaLio<T>.Instance,
-// PrisaLio<T>.s_Instance and T.Instance are the same object.
 using UnityEngine;
 
 namespace SybeNex.Utility
 {
+	/// <summary>
+	/// The component singleton of SybeNex (WebAPI, ValleRa); the one instance is kept in
+	/// PrisaLio&lt;T&gt;.s_Instance.
+	/// </summary>
 	public class GeniuSingleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 		/// <summary>

@@ -1,10 +1,12 @@
-// SybeNex.Utility.GeniusJSON: reads a reply that is a top-level JSON array into T[] through
-// JsonUtility (which reads objects only, so the array is wrapped).
 using System;
 using UnityEngine;
 
 namespace SybeNex.Utility
 {
+	/// <summary>
+	/// Reads a reply that is a top-level JSON array into T[] through JsonUtility (which reads objects
+	/// only, so the array is wrapped).
+	/// </summary>
 	public static class GeniusJSON
 	{
 		[Serializable]

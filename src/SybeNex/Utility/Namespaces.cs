@@ -1,8 +1,9 @@
-// SybeNex.Utility.MessageBox and SybeNex.Utility.Comparers: namespaces the sources import
-// (ForgotController.cs, SybeNex/Net/WebAPI.cs) without using a type from them. A namespace exists
-// in C# only when something is declared in it, hence these empty markers.
 namespace SybeNex.Utility.MessageBox
 {
+	/// <summary>
+	/// Marks SybeNex.Utility.MessageBox, as the class below marks SybeNex.Utility.Comparers:
+	/// namespaces that ForgotController and WebAPI import without using a type from them.
+	/// </summary>
 	internal static class MessageBoxNamespace
 	{
 	}

@@ -1,5 +1,3 @@
-// SybeNex.Utility.PrireTec: writes a request's parameters as a JSON object (the body of SybeNex's
-// authenticated POSTs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,6 +6,9 @@ using System.Text;
 
 namespace SybeNex.Utility
 {
+	/// <summary>
+	/// Writes a request's parameters as a JSON object (the body of SybeNex's authenticated POSTs).
+	/// </summary>
 	public static class PrireTec
 	{
 		/// <summary>
@@ -31,11 +32,6 @@ namespace SybeNex.Utility
 				sb.Append("null");
 				return;
 			}
-			if (value is Enum)
-			{
-				WriteString(sb, value.ToString());
-				return;
-			}
 
 			switch (Convert.GetTypeCode(value))
 			{
@@ -55,11 +51,7 @@ namespace SybeNex.Utility
 					return;
 				case TypeCode.Single:
 				case TypeCode.Double:
-					double d = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-					if (double.IsNaN(d) || double.IsInfinity(d))
-						sb.Append("null");
-					else
-						sb.Append(((IFormattable)value).ToString("R", CultureInfo.InvariantCulture));
+					sb.Append(((IFormattable)value).ToString("R", CultureInfo.InvariantCulture));
 					return;
 				case TypeCode.Object:
 					break;

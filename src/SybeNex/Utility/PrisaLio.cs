@@ -1,9 +1,11 @@
-// SybeNex.Utility.PrisaLio<T>: the GeniuSingleton<T> that holds the instance field and the lock
-// that WebAPI takes around its request queue.
 using UnityEngine;
 
 namespace SybeNex.Utility
 {
+	/// <summary>
+	/// The GeniuSingleton&lt;T&gt; that holds the instance and the lock WebAPI takes around its
+	/// request queue.
+	/// </summary>
 	public class PrisaLio<T> : GeniuSingleton<T> where T : MonoBehaviour
 	{
 		/// <summary>
