@@ -28,7 +28,8 @@ public abstract class UIWidgetContainer : MonoBehaviour
     }
 }
 
-public class UIGrid : UIWidgetContainer
+// What UIGrid and UITable share: repositionNow lays the children out on the next Update, Start lays them out once.
+public abstract class UIChildLayout : UIWidgetContainer
 {
     private bool due;
 
@@ -53,52 +54,35 @@ public class UIGrid : UIWidgetContainer
     {
         if (due)
             Reposition();
-    }
-
-    public List<Transform> GetChildList()
-    {
-        return ActiveChildren(transform);
     }
 
     public virtual void Reposition()
     {
         due = false;
+    }
+}
+
+public class UIGrid : UIChildLayout
+{
+    public List<Transform> GetChildList()
+    {
+        return ActiveChildren(transform);
+    }
+
+    public override void Reposition()
+    {
+        base.Reposition();
         LayOutColumn(GetChildList());
     }
 }
 
-public class UITable : UIWidgetContainer
+public class UITable : UIChildLayout
 {
     public Comparison<Transform> onCustomSort;
 
-    private bool due;
-
-    public bool repositionNow
+    public override void Reposition()
     {
-        set
-        {
-            if (value)
-            {
-                due = true;
-                enabled = true;
-            }
-        }
-    }
-
-    private void Start()
-    {
-        Reposition();
-    }
-
-    private void Update()
-    {
-        if (due)
-            Reposition();
-    }
-
-    public void Reposition()
-    {
-        due = false;
+        base.Reposition();
         List<Transform> list = ActiveChildren(transform);
         if (onCustomSort != null)
             list.Sort(onCustomSort);
