@@ -91,7 +91,7 @@ public class FollowerBee : MonoBehaviour
         startTime = Time.time;
         // Fraction is elapsed time times speed over this length: 16 units at speed 8 reach 1 after
         // two seconds.
-        journeyLength = Vector3.Distance(transform.position, Camera.main.transform.position);
+        journeyLength = Vector3.Distance(transform.position, flyTowards);
 
         // Destroyed t seconds after starting, whether or not it has arrived.
         Destroy(gameObject, t);

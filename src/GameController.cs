@@ -117,6 +117,7 @@ public class GameController : MonoBehaviour {
 		if ( !useTestData ) {
 			words = new List<string>();
 			wordsSound = new List<AudioClip>();
+			wordsImage = new List<Sprite>();
 
 			List<QuaviRex.Questions> allWords = QuaviRex.WebAPI.Instance.resourceInfo.questions;
 
@@ -339,7 +340,7 @@ public class GameController : MonoBehaviour {
 
 
 			if ( currentLetterIndex + 1 >= currentWord.Length ) {
-				score += pointsPerLetter;
+				score += pointsPerLetter * currentWord.Length;
 				CancelInvoke("AddWasps");
 				PlaceBeesInSlots();
 				DestroyFollowers();

@@ -92,9 +92,9 @@ public class GameInit : MonoBehaviour
 	/// <param name="www"></param>
 	void Login_OnComplete(WWW www)
 	{
-		// The username is saved even after a token refresh, when the field may still hold its
-		// empty default.
-		PlayerPrefs.SetString("Username", username);
+		// After a token refresh the field may still hold its empty default; the account signed in
+		// at the start is saved then.
+		PlayerPrefs.SetString("Username", string.IsNullOrEmpty(username) ? Globals.GetUsername() : username);
 
 		PopupHandler.Instance.StopLoading();
 		GetResourceDetails();

@@ -206,9 +206,7 @@ public class GameUI : MonoBehaviour {
         if (playSound != null)
             StopCoroutine(playSound);
         _playedSound = false;
-        // Started by name, so the handle in playSound is never set by this call and the
-        // StopCoroutine above never applies to it.
-        StartCoroutine("PlaySound");
+        playSound = StartCoroutine(PlaySound());
     }
 
     IEnumerator PlaySound()
@@ -219,9 +217,9 @@ public class GameUI : MonoBehaviour {
         // after the last one this does nothing.
         if (soundIndex < LevelSounds.Length)
         {
-            // A missing or not yet loaded clip makes this wait every frame until it arrives; a
-            // clip that never loads keeps the coroutine here.
-            while (LevelSounds[soundIndex] == null)
+            // A clip not yet loaded makes this wait every frame while downloads are still running;
+            // a question without a sound, or whose download failed, is then skipped.
+            while (LevelSounds[soundIndex] == null && _amountFinished < _amountToLoad)
             {
                 yield return new WaitForEndOfFrame();
             }
@@ -326,6 +324,7 @@ public class GameUI : MonoBehaviour {
             {
                 // Downloads run in parallel and may finish in any order; each writes only to its
                 // own index.
+                _amountToLoad++;
                 StartCoroutine(LoadAudioClip(data.question_sound, _clipIndex));
             }
             _clipIndex++;
@@ -336,6 +335,7 @@ public class GameUI : MonoBehaviour {
     {
         WWW www = new WWW(url);
         yield return www;
+        _amountFinished++;
         if (www.isDone && www.error == null)
         {
             LevelSounds[clipIndex] = www.GetAudioClip();

@@ -21,7 +21,7 @@ public class GuestUserUIHandler : MonoBehaviour
 
     /// <summary>
     /// The game's login stores the name it signed in with in PlayerPrefs "Username"; a token
-    /// refresh stores an empty one, and then the account is the one stored at the start.
+    /// refresh stores the account stored at the start, which is also read when none is stored.
     /// </summary>
     public void CheckGuestCredentials()
     {

@@ -108,6 +108,7 @@ namespace OldAdminPanels
             // One object is added three times, so every entry ends up with the last description.
             QuestionData placeHolderQuestion = new QuestionData();
             placeHolderQuestion.id = 4;
+            placeHolderQuestion.answer.Add(new AnswerData { text = "placeholder" });
             _questionsList = new List<QuestionData>();
             for (int i = 0; i < numOfQuestions; i++)
             {
@@ -216,6 +217,11 @@ namespace OldAdminPanels
                 parameters.Add(WebKeys.GAME_ID, Globals.GetGameID());
                 bool successfulSend = GeniuSingleton<WebAPI>.Instance.Request(parameters, OnFetchGameInfo);
                 
+            }
+            else
+            {
+                InitializeImportantThings();
+                GameEvents.ShowSpinner(false);
             }
 
 

@@ -18,6 +18,12 @@ namespace QuaviRex
 			WWW www = new WWW (imageURL);
 			yield return www;
 
+			// A failed download calls nothing back, so nothing is cached for it.
+			if (!string.IsNullOrEmpty (www.error))
+			{
+				yield break;
+			}
+
 			callback (www.texture);
 		}
 
@@ -61,6 +67,12 @@ namespace QuaviRex
 		{
 			WWW www = new WWW (soundURL);
 			yield return www;
+
+			// A failed download is neither cached nor handed to the callback.
+			if (!string.IsNullOrEmpty (www.error))
+			{
+				yield break;
+			}
 
 			// Loaded as a non-3D clip that is not streamed. It is cached before the callback runs.
 			AudioClip clip = www.GetAudioClip (false, false);

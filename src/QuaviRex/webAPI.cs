@@ -108,7 +108,7 @@ public class WebAPI : MonoBehaviour
         // errorCallback may be null.
         if (www.error == null)
         {
-            Debug.Log("WWW Ok!: " + www.text);
+            Debug.Log("WWW Ok!");
 
             successCallback(www);
         }
@@ -141,8 +141,8 @@ public class WebAPI : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts true, so Update does not refresh on its own until one RefreshToken call succeeds. A
-    /// failed refresh leaves it true, which stops further automatic refreshes.
+    /// Starts true, so Update does not refresh on its own until one Login or RefreshToken call
+    /// succeeds. A failed refresh leaves it true, which stops further automatic refreshes.
     /// </summary>
     private bool attemptingToRefreshToken = true;
     /// <summary>
@@ -168,6 +168,8 @@ public class WebAPI : MonoBehaviour
 
         Request("o/token/", form, CreateAuthHeader(), (www) =>
         {
+            attemptingToRefreshToken = false;
+
             loginInfo = JsonUtility.FromJson<LoginInfo>(www.text);
 
             // Time.time is in seconds since startup, the same units as expires_in.
@@ -321,7 +323,7 @@ public class WebAPI : MonoBehaviour
         {
             RefreshToken((www) =>
             {
-                Debug.Log(www.text);
+                Debug.Log("Token refreshed");
             },
             (www) =>
             {

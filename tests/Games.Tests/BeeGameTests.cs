@@ -124,7 +124,7 @@ public class BeeGameTests
         s.Game.audioSource = audio;
         s.Game.correctSFX = Microphone.Start(null, false, 0, 8000);
         s.Game.incorrectSFX = Microphone.Start(null, false, 0, 8000);
-        s.Game.wordsImage = new List<Sprite>();
+        s.Game.wordsImage = new List<Sprite> { Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0, 0)) };
         s.Game.slots = Host.Child(root.transform, "Slots").transform;
         s.Game.worldSlots = s.WorldSlots;
         s.Game.livesSprites = s.Lives.ToList();
@@ -135,7 +135,7 @@ public class BeeGameTests
 
         GameInit init = initObject.AddComponent<GameInit>();
         init.autologin = autologin;
-        init.username = user;
+        init.username = autologin ? user : "";
         init.password = password;
         init.objectToEnableOnEnd = root;
         init.uiController = s.End;
@@ -228,9 +228,18 @@ public class BeeGameTests
         using (Host host = new Host())
         {
             int game = Setup(host, "player1", "cat", "dog");
+            host.Server.TokenLifetimeSeconds = 20;
             BeeScene s = OpenGame(host, game, "player1", "Secret1", "Secret1");
             Assert.False(s.Game.gameObject.activeSelf);
-            Assert.True(Host.RunUntil(() => s.Game.gameObject.activeSelf));
+            System.IO.TextWriter console = System.Console.Out;
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            System.Console.SetOut(log);
+            bool shown = Host.RunUntil(() => s.Game.gameObject.activeSelf);
+            System.Console.SetOut(console);
+            Assert.True(shown);
+            // The tokens of the sign-in stay out of the log, and are refreshed before they expire.
+            Assert.DoesNotContain(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("JWT"), log.ToString());
+            Assert.DoesNotContain(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("REFRESH_TOKEN"), log.ToString());
 
             Assert.Contains(host.Sent("/o/token/"), r => r.Contains("grant_type=password&username=player1&password=Secret1"));
             Assert.Contains(" 200 ", host.Sent("/api/resources_info/" + game + "/").Single());
@@ -245,6 +254,8 @@ public class BeeGameTests
             StandIn.Frame();
             Assert.Equal("cat", s.Game.currentWord);
             Assert.Empty(Object.FindObjectsOfType<Wasp>());
+            StandIn.RunFrames(330);
+            Assert.Contains(host.Sent("/o/token/"), r => r.Contains("grant_type=refresh_token"));
         }
     }
 
@@ -255,10 +266,17 @@ public class BeeGameTests
         using (Host host = new Host())
         {
             int game = Setup(host, "player2", "sun");
+            // The game's picture and recording are gone from the server: their downloads fail.
+            Host.Get<PlatformServer.Store>(host.Server, "store").MediaFiles.Clear();
             BeeScene s = OpenGame(host, game, "player2");
             string refresh = SybeNex.ValleRa.Instance.GetRefreshToken();
             Assert.True(Host.RunUntil(() => s.Game.gameObject.activeSelf));
             Assert.Contains(host.Sent("/o/token/"), r => r.Contains("grant_type=refresh_token&refresh_token=" + refresh));
+            Assert.Equal("player2", PlayerPrefs.GetString("Username"));
+            Questions q = QuaviRex.WebAPI.Instance.resourceInfo.questions.Single();
+            Assert.Null(Cache.Instance.GetTexture(q.question_image));
+            Assert.Null(Cache.Instance.GetAudioClip(q.question_sound));
+            Assert.True(Host.RunUntil(() => !s.Pause.image.transform.parent.gameObject.activeSelf));
         }
     }
 
@@ -408,7 +426,7 @@ public class BeeGameTests
             int game = Setup(host, "champ", "zoo");
             host.Register("rival1", "pw", 5);
             host.Register("rival2", "pw", 5);
-            host.Call("POST", "/api/scores/" + game + "/", host.Token("rival1", "pw"), "score=300");
+            host.Call("POST", "/api/scores/" + game + "/", host.Token("rival1", "pw"), "score=400");
             host.Call("POST", "/api/scores/" + game + "/", host.Token("rival2", "pw"), "score=50");
             BeeScene s = OpenGame(host, game, "champ");
             Assert.True(Host.RunUntil(() => s.Pause.gameObject.activeSelf));
@@ -416,10 +434,10 @@ public class BeeGameTests
             SpellCurrentWord(s);
             Assert.True(Host.RunUntil(() => s.EndPanel.activeSelf, 60));
 
-            Assert.Equal("100", s.End.score.text);
+            Assert.Equal("300", s.End.score.text);
             Assert.True(Host.RunUntil(() => s.Scores.Length == 3));
-            Assert.Contains("score=100", host.Sent("POST /api/scores/" + game + "/").Last());
-            Assert.Equal(new[] { "rival1 300", "champ 100", "rival2 50" }, s.Scores);
+            Assert.Contains("score=300", host.Sent("POST /api/scores/" + game + "/").Last());
+            Assert.Equal(new[] { "rival1 400", "champ 300", "rival2 50" }, s.Scores);
             Assert.Equal(s.HiFiveDown, s.End.hiFive.sprite);
 
             s.End.HiFive();

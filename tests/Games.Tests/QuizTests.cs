@@ -289,12 +289,16 @@ public class QuizTests
         return h;
     }
 
-    // A teacher with a two-word game assigned to themself, signed in through 01_Start, in the hangman scene.
-    static Hangman StartHangman(Host host, out int game)
+    // A teacher with a two-word game assigned to themself, signed in through 01_Start, in the hangman scene; with
+    // silentFirst the first word is made without a recording.
+    static Hangman StartHangman(Host host, out int game, bool silentFirst = false)
     {
         host.Register("hanger", "Pw2", 2);
         string token = host.Token("hanger", "Pw2");
-        game = MakeGame(host, token, "Meows", "cat", "dog", "Barks", "dog", "cat");
+        game = silentFirst ? MakeGame(host, token, "Barks", "dog", "cat") : MakeGame(host, token, "Meows", "cat", "dog", "Barks", "dog", "cat");
+        if (silentFirst)
+            host.Call("POST", "/api/create_question/" + game + "/", token, null, new JObject { ["title"] = "Meows", ["order"] = 0,
+                ["correct_answers"] = new JArray(new JObject { ["text"] = "cat" }) }.ToString());
         host.Call("POST", "/api/assignment/", token, null, new JObject { ["resource_id"] = game, ["user_ids"] = host.Call("GET", "/api/users_info/", token)["id"].ToString(),
             ["message"] = "Play it", ["date"] = "2030-01-01" }.ToString());
         Arrive(host, "hanger", "Pw2", game);
@@ -331,7 +335,10 @@ public class QuizTests
             Assert.True(h.UI.ButtonNextQuestion.activeSelf);
             Assert.True(h.UI.HangmanPieces[0].activeSelf);
 
+            StandIn.RunFrames(2);
             h.Logic.BtnNextQuestion();
+            StandIn.RunFrames(22);
+            Assert.Same(h.UI.LevelSounds[1], h.UI.Source.clip);
             Assert.Equal("Barks", h.Logic.HangQuestion);
             Assert.Equal("___", h.Logic.AnswerToShow);
             Assert.All(h.UI.HangmanPieces, p => Assert.False(p.activeSelf));
@@ -358,17 +365,41 @@ public class QuizTests
         using (Host host = new Host())
         {
             int game;
-            Hangman h = StartHangman(host, out game);
+            Hangman h = StartHangman(host, out game, true);
+            Assert.True(Host.RunUntil(() => h.UI.LevelSounds[1] != null));
             h.Game.StartGame();
-            h.Press("C");
+            StandIn.Frame();
+            h.Press("CAT");
+            h.Logic.BtnNextQuestion();
+            StandIn.Frame();
+            Assert.True(h.UI.Source.isPlaying);
+            h.Press("D");
 
-            StandIn.RunFrames(5900);
+            StandIn.RunFrames(5899);
             Assert.Equal("00:05", h.Clock.text);
             Assert.False(h.Game.Leaderboard.activeSelf);
             Assert.True(Host.RunUntil(() => h.Game.Leaderboard.activeSelf, 200));
             Assert.Equal("00:00", h.Clock.text);
             Assert.True(Host.RunUntil(() => h.UI.Usernames[0].text == "1. hanger"));
             Assert.Single(host.Sent("/api/scores/" + game + "/"), r => r.StartsWith("POST"));
+        }
+    }
+
+    // Opened without a card's click there is no game id: the round plays the placeholder questions without the server.
+    [Fact]
+    public void HangmanWithoutAGameIdPlaysPlaceholderQuestions()
+    {
+        using (Host host = new Host())
+        {
+            host.Register("hanger", "Pw2", 2);
+            Arrive(host, "hanger", "Pw2", -1);
+            Hangman h = null;
+            Open(() => h = BuildHangman());
+            StandIn.Frame();
+            Assert.False(h.Spinner.activeSelf);
+            h.Game.StartGame();
+            Assert.Equal("Placeholder question3", h.Logic.HangQuestion);
+            Assert.Equal("___________", h.Logic.AnswerToShow);
         }
     }
 
