@@ -25,9 +25,8 @@ public class ApproverScrollpicker : OpenScrollpickerWithRemoteData {
 	}
 
 	public string GetValue(){
-		if(approversDict != null){
-			// The dictionary is never null, so this always looks up Value0 and throws when it is
-			// not a known username.
+		if(approversDict != null && Value0 != null && approversDict.ContainsKey(Value0)){
+			// A name that is not a known username gives the id passed to SetValue.
 			return approversDict[Value0];
 		}
 

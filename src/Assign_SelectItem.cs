@@ -33,6 +33,9 @@ public class Assign_SelectItem : MonoBehaviour
         // their position.
         NameObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
 
+        // A row added under an active grid was enabled before it had data, so its image loads here.
+        if (gameObject.activeInHierarchy && !string.IsNullOrEmpty(_kidData.avatar))
+            StartCoroutine(LoadImage(_kidData.avatar));
     }
     private void OnEnable()
     {

@@ -295,7 +295,7 @@ public class Assignment_Controller : MonoBehaviour
 
     /// <summary>
     /// Handles the assign reply. An expired token resends the whole request; a game already
-    /// assigned just closes the screen.
+    /// assigned just closes the screen; any other error is shown.
     /// </summary>
     private IEnumerator AssignCallback(WWW request)
     {
@@ -325,6 +325,12 @@ public class Assignment_Controller : MonoBehaviour
             Back();
             yield break;
         }
+        else if (!string.IsNullOrEmpty(request.error))
+        {
+            // Any other failure keeps the screen open and shows the error.
+            ShowErrorMessage(request.error);
+            yield break;
+        }
 
         // Only a self-assignment raises LOAssigned, since only then does the user's own list
         // change.
@@ -337,8 +343,9 @@ public class Assignment_Controller : MonoBehaviour
     }
 
     /// <summary>
-    /// Swaps the first matching month abbreviation for its number in the current language. Returns
-    /// empty for an empty date, an unmatched name or any other language.
+    /// Swaps the first matching month abbreviation for its number in the current language; any
+    /// language but Spanish uses the English names. Returns empty for an empty date or an
+    /// unmatched name.
     /// </summary>
     public string ReplaceMonthForNumber(string date)
     {
@@ -349,7 +356,7 @@ public class Assignment_Controller : MonoBehaviour
 
         // Checked in calendar order and stopping at the first hit, so only one month name is
         // replaced.
-        if (Localization.language == "English")
+        if (Localization.language != "Spanish")
         {
             if (date.Contains("Jan")) { return date.Replace("Jan", "01"); }
             else if (date.Contains("Feb")) { return date.Replace("Feb", "02"); }

@@ -78,8 +78,8 @@ public class BenchmarkScrollpicker : OpenScrollpickerWithRemoteData {
 	}
 
 	public string GetIDValue(){
-		if(benchmarkDict != null){
-			// Throws when Value0 is not a known benchmark name.
+		if(benchmarkDict != null && Value0 != null && benchmarkDict.ContainsKey(Value0)){
+			// A name that is not a known benchmark gives the id passed to SetValue.
 			return benchmarkDict[Value0];
 		}
 		

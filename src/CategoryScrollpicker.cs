@@ -12,7 +12,7 @@ public class CategoryScrollpicker : OpenScrollpickerWithRemoteData {
 	public string StartingValue;
 	GraphicsBankCategoryData[] m_AvailableTypes;
 	Dictionary<string, string> categoryDict = new Dictionary<string, string>();
-	string _valueId = "0";
+	string _valueId = string.Empty;
 
 	public override void FetchRemoteData() {
 	
@@ -61,13 +61,13 @@ public class CategoryScrollpicker : OpenScrollpickerWithRemoteData {
 	}
 
 	public string GetValue(){
-		// Returns an empty string for the starting text or any unknown name.
+		// Returns the id given to SetValue, empty unless set, for the starting text or any unknown name.
 		if(categoryDict != null && categoryDict.ContainsKey(Value0)){
 			return categoryDict[Value0];
 		}
 		
 		else{
-			return string.Empty;
+			return _valueId;
 		}
 	}
 

@@ -56,8 +56,8 @@ public class ClassTypeScrollpicker : OpenScrollpickerWithRemoteData {
 	}
 
 	public string GetValue(){
-		if(gradesDict != null){
-			// The dictionary is never null, so an unknown Value0 throws here.
+		if(gradesDict != null && Value0 != null && gradesDict.ContainsKey(Value0)){
+			// An unknown or unset Value0 gives the id passed to SetValue.
 			return gradesDict[Value0];
 		}
 		

@@ -71,9 +71,9 @@ public class GradesScrollpicker : OpenScrollpickerWithRemoteData
         {
             this.Value0 = GetNameForID(overrideID);            
         }
-        else
+        else if (availableGroupNames.Count > 0)
         {
-            // Throws if the service returns no grades.
+            // The first grade is the value; an empty list leaves it unset.
             this.Value0 = availableGroupNames[0];
         }
 

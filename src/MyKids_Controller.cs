@@ -89,11 +89,12 @@ public class MyKids_Controller: MonoBehaviour {
 	}
 
 	void KidDeleted () {
-		// Counts one fewer student than the last fetched list, because that list still holds the
-		// deleted one. With 5 students the message offers 1 free slot.
-		int numKids = Mathf.Clamp(_classData.students.Count - 1, 0, 5);
+		// Drops one student from the last fetched list, so each deletion counts one fewer. With 5
+		// students the message offers 1 free slot and the add button shows again.
+		if(_classData.students.Count > 0) _classData.students.RemoveAt(0);
+		int numKids = Mathf.Clamp(_classData.students.Count, 0, 5);
 		Message = string.Format(Localization.Get("amount_kids"), (5-numKids));
-		if((5-numKids) == 0) AddButton.SetActive(false);
+		AddButton.SetActive((5-numKids) != 0);
 		Invoke("RepositionTable", 0.1f);
 	}
 	

@@ -89,9 +89,8 @@ public class OpenScrollpicker : MonoBehaviour
             this.Values = new ScrollList [3];
             ScrollList month = new ScrollList();
 
-            // For any language other than these two, month.values stays null and building the
-            // column lists fails.
-            if(Localization.language == "English")
+            // Any language other than Spanish gets the English month names.
+            if(Localization.language != "Spanish")
                 month.values = new string[]{"Jan","Feb","Mar","Apr","May","Jun","Jul","Aug","Sep","Oct","Nov","Dec"};
             else if(Localization.language == "Spanish")
                 month.values = new string[]{"Ene","Feb","Mar","Abr","May","Jun","Jul","Ago","Sep","Oct","Nov","Dic"};
@@ -136,8 +135,8 @@ public class OpenScrollpicker : MonoBehaviour
 				}
 			}
 			
-            // Any three-column picker gets a default date of today, e.g. "Mar/7/2025" in English.
-            if(Values.Count () == 3)
+            // A date picker gets a default date of today, e.g. "Mar/7/2025" in English.
+            if(IsDate)
             {
                 this.ValueDate = string.Format("{0}/{1}/{2}",Values[0].values[System.DateTime.Now.Month - 1],System.DateTime.Now.Day,
                                            System.DateTime.Now.Year);
@@ -197,8 +196,9 @@ public class OpenScrollpicker : MonoBehaviour
 
                     this.Values[0].values[0] = Localization.Get("lang_english");
                     this.Values[0].values[1] = Localization.Get("lang_spanish");
-                    // Dropping the instance makes the next open rebuild the picker with the
+                    // Destroying the instance makes the next open rebuild the picker with the
                     // relabelled options.
+                    Destroy(this._instance);
                     this._instance = null;
                     this._value0 = Localization.Get("lang_english");
                     GeniuSingleton<SybeNex.ValleRa>.Instance.UpdateLanguage(SybeNex.Events.Language.LanguageType.English);
@@ -219,6 +219,7 @@ public class OpenScrollpicker : MonoBehaviour
 
                     this.Values[0].values[0] = Localization.Get("lang_english");
                     this.Values[0].values[1] = Localization.Get("lang_spanish");
+                    Destroy(this._instance);
                     this._instance = null;
 
                     this._value0 = Localization.Get("lang_spanish");
@@ -287,7 +288,7 @@ public class OpenScrollpicker : MonoBehaviour
             this.Values = new ScrollList[3];
             ScrollList months = new ScrollList();
 
-            if (Localization.language == "English")
+            if (Localization.language != "Spanish")
                 months.values = new string[] { "Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec" };
             else if (Localization.language == "Spanish")
                 months.values = new string[] { "Ene", "Feb", "Mar", "Abr", "May", "Jun", "Jul", "Ago", "Sep", "Oct", "Nov", "Dic" };

@@ -37,10 +37,13 @@ public class ReadingLevelScrollpicker : OpenScrollpickerWithRemoteData
 
     private void KeyChanged()
     {
-        // m_AvailableTypes is null until the first response, so a change before then fails in
-        // PopulateScroll.
+        // m_AvailableTypes is null until the first response, which then fills the scroll with the
+        // key kept here.
         KeyToUse = Benchmark_Spicker.GetValue();
-        PopulateScroll();
+        if (m_AvailableTypes != null)
+        {
+            PopulateScroll();
+        }
     }
     
     public override void FetchRemoteData()
@@ -109,8 +112,8 @@ public class ReadingLevelScrollpicker : OpenScrollpickerWithRemoteData
                 if (!availableGroupNames.Contains(grp.name) && grp.benchmark_name == KeyToUse)
                 {
                     availableGroupNames.Add(grp.name);
-                    // Names are deduplicated only in the unsorted branch; the sorted branch never
-                    // adds to availableGroupNames, so a repeated name makes Add throw.
+                    // A repeated name keeps its first level; the sorted branch below checks the map,
+                    // since it fills availableGroupNames only after sorting.
                     benchmarkLevelsDict.Add(grp.name, grp.id.ToString());
                     if (!benchmarkLevelsIDDict.ContainsKey(grp.id.ToString()))
                     {
@@ -128,7 +131,7 @@ public class ReadingLevelScrollpicker : OpenScrollpickerWithRemoteData
             List<UserBenchmarksLevels> levels = new List<UserBenchmarksLevels>();
             foreach (var grp in m_AvailableTypes)
             {
-                if (!availableGroupNames.Contains(grp.name) && grp.benchmark_name == KeyToUse)
+                if (!benchmarkLevelsDict.ContainsKey(grp.name) && grp.benchmark_name == KeyToUse)
                 {
                     levels.Add(grp);
                     benchmarkLevelsDict.Add(grp.name, grp.id.ToString());

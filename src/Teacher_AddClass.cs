@@ -18,6 +18,7 @@ public class Teacher_AddClass : MonoBehaviour {
 		request.Add(WebKeys.METHOD_NAME, WebValues.METHOD_ADD_CLASS);
 		request.Add(WebKeys.CLASS_NAME, ClassName_Input.value);
 		request.Add(WebKeys.CLASS_TYPE_ID, ClassType_Input.GetValue());
+		request.Add(WebKeys.GRADE_ID, ClassGrade_Input.GetValue());
 		// A single space is sent as the description.
 		request.Add(WebKeys.CLASS_DESCRIPTION, " ");
 
@@ -42,6 +43,11 @@ public class Teacher_AddClass : MonoBehaviour {
 			yield break;
 		}
 
+		// A failed request leaves the form open, so the class can be sent again.
+		if(!string.IsNullOrEmpty(request.error)){
+			GameEvents.ShowSpinner(false);
+			yield break;
+		}
 		
 		GameEvents.ShowSpinner(false);
 		// Raised before this object is destroyed, so listeners such as ClassScrollpicker refetch

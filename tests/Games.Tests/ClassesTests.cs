@@ -133,7 +133,8 @@ public class ClassesTests : IDisposable
             return addClass;
         addClass = StandIn.NewPrefab("AddNewClass");
         On<Teacher_AddClass>(addClass, "ClassName_Input", Add<UIInput>(addClass.transform, "Name"),
-            "ClassType_Input", Picker<ClassTypeScrollpicker>(addClass.transform, "class_type", "ShouldTriggerClosedEvent", false));
+            "ClassType_Input", Picker<ClassTypeScrollpicker>(addClass.transform, "class_type", "ShouldTriggerClosedEvent", false),
+            "ClassGrade_Input", Picker<GradesScrollpicker>(addClass.transform, "grade", "ShouldTriggerClosedEvent", false));
         return addClass;
     }
 
@@ -268,10 +269,18 @@ public class ClassesTests : IDisposable
         Assert.Empty(Rows(Open(classes)));
         classes._instance.GetComponent<ScrollPicker>().OnCancel();
 
+        // Sent without a name, the class is refused and the form stays.
+        form.AddNewClass();
+        Assert.True(Host.RunUntil(() => host.Sent("POST /api/classes/").Count == 1));
+        StandIn.RunFrames(3);
+        Assert.True(form != null && !host.Spinner.activeSelf);
+
         form.ClassName_Input.value = "Robins";
         Choose(form.ClassType_Input, "Reading group");
+        Choose(form.ClassGrade_Input, "2");
         form.AddNewClass();
         Assert.True(Host.RunUntil(() => form == null));
+        Assert.Contains("\"grade_id\":\"6\"", host.Sent("POST /api/classes/")[1]);
 
         JToken created = host.Call("GET", "/api/classes/", host.Token("room9", Password))["classes"].Single();
         Assert.Equal("Robins", (string)created["name"]);
@@ -406,6 +415,7 @@ public class ClassesTests : IDisposable
 
         Assert.Equal(new[] { "Amy Fox", "Cal Fox", "Dan Fox", "Eve Fox" }, Names(kids.KidsTable));
         Assert.Equal("You can add 1 more students.", kids.Message);
+        Assert.True(kids.AddButton.activeSelf);
     }
 
     [Fact]
@@ -415,6 +425,8 @@ public class ClassesTests : IDisposable
         string token = Account("teacher3", 2);
         int room = NewClass(token, "Room 4");
         NewKid(token, "pupil", "Pia", "Lund", room);
+        // A second age level named "5-6".
+        Host.Get<PlatformServer.Store>(host.Server, "store").Levels.Add(new PlatformServer.Named { Id = 9, RefId = 2, Name = "5-6", Order = 4 });
         SignIn("pupil");
         GradesScrollpicker grades = Picker<GradesScrollpicker>(Root, "grade");
         ClassTypeScrollpicker types = Picker<ClassTypeScrollpicker>(Root, "class_type");
@@ -433,14 +445,21 @@ public class ClassesTests : IDisposable
         Assert.Equal("7", grades.GetValue());
         Choose(types, "Math group");
         Assert.Equal("3", types.GetValue());
+        types.SetValue("Art group", "5");
+        Assert.Equal("5", types.GetValue());
         Choose(classes, "Room 4 (" + room + ")");
         Assert.Equal(room, classes.GetValue().id);
         Assert.Equal(new[] { "Guided Reading", "Ages" }, Rows(Open(benchmarks)));
+        // A level picker whose levels have not arrived when the benchmark changes.
+        ReadingLevelScrollpicker late = Picker<ReadingLevelScrollpicker>(Root, "level", "Benchmark_Spicker", benchmarks);
         Choose(benchmarks, "Ages");
         Assert.Equal(new[] { "Ages", "2" }, new[] { benchmarks.GetValue(), benchmarks.GetIDValue() });
         Assert.Equal(new[] { "3-4", "5-6", "7-8" }, Rows(Open(levels)));
+        Assert.Equal(new[] { "3-4", "5-6", "7-8" }, Rows(Open(late)));
         Choose(levels, "5-6");
         Assert.Equal("6", levels.GetIDValue());
+        benchmarks.SetValue("Lexile", "9");
+        Assert.Equal("9", benchmarks.GetIDValue());
         Assert.All(Rows(Open(math)), r => Assert.EndsWith(" Math", r));
         Choose(math, "K Math");
         Assert.Equal("201", math.GetValue());
@@ -455,14 +474,22 @@ public class ClassesTests : IDisposable
         Assert.Equal("2", categories.GetValue());
         Choose(approvers, "teacher3");
         Assert.Equal(host.Call("GET", "/api/users_info/", token)["id"].ToString(), approvers.GetValue());
+        approvers.SetValue("nobody", "42");
+        Assert.Equal("42", approvers.GetValue());
         Assert.Equal(new[] { "Teacher", "Parent" }, Rows(Open(roles)));
         Choose(roles, "Parent");
         Assert.Equal(3u, roles.GetSelectedValue());
 
-        foreach (string list in new[] { "grades", "classestypes", "benchmarks", "benchmarks_levels", "graphics_bank_categories", "get_approval_users", "users_groups" })
+        foreach (string list in new[] { "grades", "classestypes", "benchmarks", "graphics_bank_categories", "get_approval_users", "users_groups" })
             Assert.Single(host.Sent("/api/" + list + "/"));
+        Assert.Equal(2, host.Sent("/api/benchmarks_levels/").Count);
         Assert.Equal(3, host.Sent("/api/grades_subjects/").Count);
         Assert.Equal(2, host.Sent("GET /api/classes/").Count);
+
+        // An empty grade list shows an empty picker and hides the spinner.
+        Host.Get<PlatformServer.Store>(host.Server, "store").Grades.Clear();
+        Assert.Empty(Rows(Open(Picker<GradesScrollpicker>(Root, "grade"))));
+        Assert.False(host.Spinner.activeSelf);
     }
 
     // A published game of another teacher, and its card in the game list that user signs in to.
@@ -484,18 +511,37 @@ public class ClassesTests : IDisposable
         int room = NewClass(token, "Room 4");
         int kim = NewKid(token, "kim", "Kim", "Lee", room);
         int ana = NewKid(token, "ana", "Ana", "Diaz", room);
+        int room5 = NewClass(token, "Room 5");
+        host.Call("POST", "/api/edit_user_profile/", host.Token("kim", Password), null, "{\"base64_icon\":\"" + Convert.ToBase64String(PlatformServer.Store.BlankPng(4, 4)) + "\"}");
         GameItemController card = GameCard("teacher4");
 
-        // The class first, then the panel opened again from a new copy: the class again and herself.
+        // The class first, then the panel opened again from a new copy, in Portuguese as a device in
+        // that language sets it: the class again and herself.
         Assignment_Controller panel = null;
         for (int round = 0; round < 2; round++)
         {
+            if (round == 1)
+                Localization.language = "Portuguese";
             card.AssignAction();
             panel = Opened<Assignment_Controller>();
             Assert.True(panel.SelectClass.gameObject.activeSelf && panel.AssignToMyself.gameObject.activeSelf);
+            if (round == 0)
+            {
+                // Room 5 first, so Room 4's rows are added to a grid already shown.
+                Choose(panel.SelectClass, "Room 5 (" + room5 + ")");
+                Assert.True(Host.RunUntil(() => panel.KidsGrid.gameObject.activeSelf));
+            }
             Choose(panel.SelectClass, "Room 4 (" + room + ")");
             Assert.True(Host.RunUntil(() => panel.KidsGrid.transform.childCount == 2 && panel.KidsGrid.gameObject.activeSelf));
             Assert.Equal(new[] { "Kim Lee", "Ana Diaz" }, panel.KidsGrid.GetComponentsInChildren<Assign_SelectItem>().Select(i => i.Name));
+            Assert.True(Host.RunUntil(() => panel.KidsGrid.GetComponentInChildren<Assign_SelectItem>().Image.sprite2D != null));
+            if (round == 1)
+            {
+                // Sent to no one, the assignment is refused and the panel stays with the error.
+                panel.AssignLO();
+                Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty(panel.ErrorMessage)));
+                Assert.True(panel.gameObject.activeSelf);
+            }
             panel.SelectAll();
             if (round == 0)
             {
@@ -520,7 +566,7 @@ public class ClassesTests : IDisposable
         Assert.True(Host.RunUntil(() => !panel.gameObject.activeSelf));
 
         Assert.Contains(" 201 ", host.Sent("POST /api/assignment/")[0]);
-        JObject sent = JObject.Parse(host.Sent("POST /api/assignment/")[1].Split(new[] { ' ' }, 4)[3]);
+        JObject sent = JObject.Parse(host.Sent("POST /api/assignment/")[2].Split(new[] { ' ' }, 4)[3]);
         Assert.Equal(card.Id, (string)sent["resource_id"]);
         Assert.Equal(kim + "," + ana + "," + Info.LoginData.id, (string)sent["user_ids"]);
         Assert.Equal("Read it", (string)sent["message"]);
