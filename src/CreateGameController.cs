@@ -111,13 +111,13 @@ public class CreateGameController : MonoBehaviour
         DisplayDebugMessage("Save-game started step #2");
 
         // uint.MaxValue marks a language that is neither English nor Spanish; 1 is English and 2
-        // is Spanish.
+        // is Spanish, by name or by its label in the current language.
         uint languageId = uint.MaxValue;
-        if (LanguageScrollpicker.Value0 == "Spanish")
+        if (LanguageScrollpicker.Value0 == "Spanish" || LanguageScrollpicker.Value0 == Localization.Get("lang_spanish"))
         {
             languageId = 2;
         }
-        else if (LanguageScrollpicker.Value0 == "English")
+        else if (LanguageScrollpicker.Value0 == "English" || LanguageScrollpicker.Value0 == Localization.Get("lang_english"))
         {
             languageId = 1;
         }
@@ -146,9 +146,10 @@ public class CreateGameController : MonoBehaviour
             return;
         }
 
-        // Quotes are escaped and runs of whitespace, including line breaks, become one space, e.g.
-        // "a\n\n b" turns into "a b". This also updates the visible input.
-        InstructionInput.value = InstructionInput.value.Replace("\"", "\\\"");
+        // Quotes not yet escaped are escaped, so a second save leaves them as they are, and runs of
+        // whitespace, including line breaks, become one space, e.g. "a\n\n b" turns into "a b".
+        // This also updates the visible input.
+        InstructionInput.value = Regex.Replace(InstructionInput.value, "(?<!\\\\)\"", "\\\"");
         InstructionInput.value = Regex.Replace(InstructionInput.value, @"\s+", " ");
 
         string AudioData = Base64Encoder.EncodeAudioClip(Audio.Recording);
@@ -235,14 +236,26 @@ public class CreateGameController : MonoBehaviour
         if (request.error != null)
         {
             Debug.Log(request.error);
+            // No reply at all (no connection): the error shows and the form stays as it is.
+            if (string.IsNullOrEmpty(request.text))
+            {
+                _isEditQuestions = false;
+                ShowErrorMessage(request.error);
+                yield break;
+            }
         }
 
         CreateGameReturnData returnData = new CreateGameReturnData();
         returnData = JsonUtility.FromJson<CreateGameReturnData>(request.text);
 
-        if (!returnData.Error.Contains("None"))
+        // A refusal shows the server's message and the form stays as it is; a token failure saves
+        // again below.
+        if (!returnData.Error.Contains("None") && !WebAPI.Instance.CheckForTokenFailure(request.text))
         {
-            Debug.Log(request.error);
+            Debug.Log(returnData.Error);
+            _isEditQuestions = false;
+            ShowErrorMessage(returnData.Error);
+            yield break;
         }
 
         // A token failure saves again with the current form values.

@@ -241,12 +241,22 @@ public class CreateQuestionsController : MonoBehaviour
             yield break;
         }
 
-        // On a token failure the whole edit load is repeated with the cached search data. No retry
-        // limit is applied here.
+        // On a token failure the whole load is repeated in the mode it was made in, the edit load
+        // with the cached search data. No retry limit is applied here.
         if(SybeNex.Utility.GeniuSingleton<SybeNex.Net.WebAPI>.Instance.CheckForTokenFailure(response.text))
         {
             Debug.Log("Signature expired, retrying search game");
-            EditQuestion(_data);
+            if(_isCreate)
+                CreateQuestions(_gameId, false);
+            else
+                EditQuestion(_data);
+            yield break;
+        }
+
+        // A load that failed (no connection, a refusal) shows its error instead of reading the reply.
+        if(response.error != null)
+        {
+            ShowErrorMessage(response.error);
             yield break;
         }
 
@@ -327,6 +337,7 @@ public class CreateQuestionsController : MonoBehaviour
 
 
         Image.sprite2D = EmptyImage;
+        Audio.NewRecording();
         
         if(!string.IsNullOrEmpty(data.question_image))
             StartCoroutine(LoadImage(data.question_image, Image));
@@ -417,11 +428,13 @@ public class CreateQuestionsController : MonoBehaviour
 
     /// <summary>
     /// The handler is subscribed before Save so the completion event is not missed. It unsubscribes
-    /// itself once it runs.
+    /// itself once it runs; one left by an earlier save that failed is removed first.
     /// </summary>
     public void SaveQuestions() 
     {
         GameEvents.ShowSpinner(true);
+        GameEvents.OnLOCreated -= OnSavedAndAddAnother;
+        GameEvents.OnLOCreated -= OnSavedQuestion;
         GameEvents.OnLOCreated += OnSavedQuestion;
         Save();
     }
@@ -436,6 +449,8 @@ public class CreateQuestionsController : MonoBehaviour
     public void SaveAndAddAnother() 
     {
         GameEvents.ShowSpinner(true);
+        GameEvents.OnLOCreated -= OnSavedQuestion;
+        GameEvents.OnLOCreated -= OnSavedAndAddAnother;
         GameEvents.OnLOCreated += OnSavedAndAddAnother;
         Save();
     }
@@ -468,7 +483,8 @@ public class CreateQuestionsController : MonoBehaviour
             imageBase64 = Base64Encoder.EncodeTexture(Image.sprite2D.texture);
 
         // The validation failures return before any request is made. ShowErrorMessage hides the
-        // spinner, but the OnLOCreated handler added by the caller stays subscribed.
+        // spinner, but the OnLOCreated handler added by the caller stays subscribed until the next
+        // save.
         if(string.IsNullOrEmpty(Question_Input.value)) 
         {
             ShowErrorMessage(Localization.Get("input_needquestion"));
@@ -655,7 +671,14 @@ public class CreateQuestionsController : MonoBehaviour
             yield break;
         }
 
-        // This runs on every reply that is not an expired signature, whatever the other text says.
+        // Any other reply without "None" is a refusal or a failure: its error shows and the panel
+        // keeps what was entered.
+        if(!request.text.Contains("None"))
+        {
+            ShowErrorMessage(request.error ?? request.text);
+            yield break;
+        }
+
         GameEvents.LOAssigned();
     }
 

@@ -37,9 +37,9 @@ public class GraphicsBank : MonoBehaviour
 		{
 			if(graphicsBankResults!=null)
 			{
-				// The page count is Count / ResultsPerPage + 1, so 12 results at 6 per page shows
-				// "1/3", with an empty last page.
-				return string.Format("{0}/{1}", _currentPage+1, (graphicsBankResults.Count / ResultsPerPage)+1);
+				// The page count is (Count - 1) / ResultsPerPage + 1, so 12 results at 6 per page
+				// shows "1/2", 13 shows "1/3" and none shows "1/1".
+				return string.Format("{0}/{1}", _currentPage+1, ((graphicsBankResults.Count - 1) / ResultsPerPage)+1);
 			}
 			return string.Empty;
 		}
@@ -140,7 +140,7 @@ public class GraphicsBank : MonoBehaviour
 			yield break;
 		}
 		
-		// On a request error the spinner stays visible and the results stay hidden.
+		// On a request error the spinner hides and the no-results notice shows.
 		if(request.error == null)
 		{
 			GraphicsBankListData data = JsonUtility.FromJson<GraphicsBankListData>(request.text);
@@ -152,6 +152,11 @@ public class GraphicsBank : MonoBehaviour
 			ShowPage(0);
 			_currentPage = 0;
 			Spinner.SetActive (false);
+		}
+		else
+		{
+			Spinner.SetActive (false);
+			NoResults.SetActive (true);
 		}
 	}
 
@@ -166,9 +171,9 @@ public class GraphicsBank : MonoBehaviour
 			LeftArrow.SetActive(true);
 		}
 
-		// Right arrow hides once pageNumber reaches Count / ResultsPerPage, e.g. page 2 of 12
-		// results at 6 per page.
-		if(pageNumber>=(graphicsBankResults.Count / ResultsPerPage))
+		// Right arrow hides once pageNumber reaches (Count - 1) / ResultsPerPage, the last page, e.g.
+		// page 1 of 12 results at 6 per page.
+		if(pageNumber>=((graphicsBankResults.Count - 1) / ResultsPerPage))
 		{
 			RightArrow.SetActive(false);
 		}
@@ -181,7 +186,7 @@ public class GraphicsBank : MonoBehaviour
 		// leaves the grid empty.
 		NGUITools.DestroyChildren(ResultsGrid.transform);
 		ImagesCache.Clear();
-		if(pageNumber<0 || pageNumber >= (graphicsBankResults.Count / ResultsPerPage)+1)
+		if(pageNumber<0 || pageNumber >= ((graphicsBankResults.Count - 1) / ResultsPerPage)+1)
 			return;
 		for(int i=0;i<ResultsPerPage;i++)
 		{
@@ -204,8 +209,8 @@ public class GraphicsBank : MonoBehaviour
 		if(graphicsBankResults!=null)
 		{
 			// Clamps to the same upper bound ShowPage accepts, so the last reachable page index is
-			// Count / ResultsPerPage.
-			if(_currentPage>=(graphicsBankResults.Count/ResultsPerPage)+1)
+			// (Count - 1) / ResultsPerPage.
+			if(_currentPage>=((graphicsBankResults.Count - 1)/ResultsPerPage)+1)
 			{
 				_currentPage--;
 			}

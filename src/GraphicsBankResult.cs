@@ -116,18 +116,17 @@ public class GraphicsBankResult : MonoBehaviour
 	{
 		System.GC.Collect ();
 		Resources.UnloadUnusedAssets ();
-		// The result of Replace is discarded, so the URL used below is unchanged.
-		url.Replace("\\",string.Empty);
-		WWW www = new WWW(url);
+		// Backslashes are taken out of the requested address; the cache keeps the given URL as key.
+		string address = url.Replace("\\",string.Empty);
+		WWW www = new WWW(address);
 		yield return www;
 		
 		if (www.isDone && www.error == null)
 		{
 			Texture2D tex = www.texture;
 			Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f,.5f));
-			// Dictionary.Add throws if the same URL is already cached, e.g. when two tiles share
-			// one image.
-			GraphicsBank.ImagesCache.Add(url, sprite);
+			// Set by key, so a second tile with the same image replaces the entry instead of throwing.
+			GraphicsBank.ImagesCache[url] = sprite;
 			UpdateImage(sprite);
 		}
 		else

@@ -34,9 +34,9 @@ public class GraphicsBankResultDetails : MonoBehaviour
 		// The canvas size captured here becomes the fit target for the image.
 		ImageWidth = ImageCanvas.width;
 		ImageHeight = ImageCanvas.height;
-		// When the image is not cached the sprite is null; UpdateImage then falls back to fitting
-		// by height.
-		GraphicsBank.ImagesCache.TryGetValue(data.image, out _sprite);
+		// When the image is not cached yet the default sprite is shown and selected instead.
+		if(!GraphicsBank.ImagesCache.TryGetValue(data.image, out _sprite))
+			_sprite = DefaultSprite;
 		UpdateImage(_sprite);
 
 	}
@@ -61,7 +61,7 @@ public class GraphicsBankResultDetails : MonoBehaviour
 
 	public void Select()
 	{
-		// Can confirm a null sprite if the cache had no entry.
+		// Confirms the default sprite if the cache had no entry.
 		GraphicsBankEvents.ImageConfirmed (_sprite);
 		DestroyMe ();
 

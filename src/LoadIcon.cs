@@ -12,8 +12,9 @@ public class LoadIcon : MonoBehaviour
 	
 	void OnClick()
 	{
-		// Subscribes on every click and unsubscribes only inside OnImage, so a pick that never
-		// returns leaves the handler attached.
+		// Subscribes once however often it is clicked and unsubscribes inside OnImage, so a pick
+		// that never returns leaves the handler attached until the next click.
+		UM_Camera.Instance.OnImagePicked -=  OnImage;
 		UM_Camera.Instance.OnImagePicked +=  OnImage;
 		
 		if(TakeFromCamera)

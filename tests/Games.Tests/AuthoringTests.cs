@@ -244,6 +244,26 @@ public class AuthoringTests
             JToken game = Info(host, token, card.Id);
             Assert.EndsWith(".png", (string)game["resource_image"]);
             Assert.EndsWith(".wav", (string)game["sound"]);
+
+            // In Spanish the form starts on its own label for English, which goes up as English.
+            Localization.language = "Spanish";
+            s.Game.gameObject.SetActive(true);
+            s.Game.HidePanel();
+            s.Game.gameObject.SetActive(true);
+            s.Game.TitleInput.value = "Granja";
+            s.Game.InstructionInput.value = "Animales";
+            s.Game.SaveGameRequest();
+            Settle();
+            Assert.Contains("\"language_id\":\"1\"", host.Sent("/api/create_resource/").Last());
+
+            // Without a connection the save shows its error and the form stays open.
+            host.Server.Stop();
+            s.Game.gameObject.SetActive(true);
+            s.Game.TitleInput.value = "Granja";
+            s.Game.InstructionInput.value = "Animales";
+            s.Game.SaveGameRequest();
+            Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty(s.Game.ErrorMessage)));
+            Assert.True(s.Game.gameObject.activeSelf);
         }
     }
 
@@ -280,9 +300,27 @@ public class AuthoringTests
             Cards(s).Single(c => c.Title == "Animales").OpenSettings();
             Settle();
             Assert.Equal("Spanish", s.Game.LanguageScrollpicker.Value0);
+            s.Game.InstructionInput.value = "Say \"muu\"";
             s.Game.SaveGameRequest();
             Settle();
             Assert.Contains("\"language_id\":\"2\"", host.Sent("/api/edit_resource/" + spanish + "/").Last());
+
+            // Saved again, its quotes stay as they were stored.
+            string description = (string)Info(host, token, spanish)["description"];
+            Cards(s).Single(c => c.Title == "Animales").OpenSettings();
+            Settle();
+            s.Game.SaveGameRequest();
+            Settle();
+            Assert.Equal(description, (string)Info(host, token, spanish)["description"]);
+
+            // Deleted meanwhile elsewhere: the server's refusal shows and the form stays open.
+            Cards(s).Single(c => c.Title == "Animales").OpenSettings();
+            Settle();
+            host.Call("POST", "/api/delete_resource/" + spanish + "/", token);
+            s.Game.SaveGameRequest();
+            Settle();
+            Assert.Equal("Not found.", s.Game.ErrorMessage);
+            Assert.True(s.Game.gameObject.activeSelf);
         }
     }
 
@@ -297,8 +335,13 @@ public class AuthoringTests
             Authoring s = SignIn(host);
             CreateQuestionsController q = s.Questions;
 
+            // The server no longer takes the session's token at the first load: it loads again, still adding.
+            string live = SybeNex.ValleRa.Instance.GetAccessToken();
+            SybeNex.ValleRa.Instance.UpdateAccessToken("stale");
             q.CreateQuestions(id);
+            SybeNex.ValleRa.Instance.UpdateAccessToken(live);
             Settle();
+            Assert.Equal("Add Question", q.Title);
             q.Question_Input.value = "Which one is a fruit?";
             Answer(q, true, 0).value = "apple";
             q.AddCorrectQuestionField();
@@ -326,6 +369,25 @@ public class AuthoringTests
             Assert.EndsWith(".png", (string)questions[1]["question_image"]);
             Assert.EndsWith(".wav", (string)questions[1]["question_sound"]);
             Assert.Equal("Which one is red?|", questions[2]["description"] + "|" + questions[2]["question_image"]);
+
+            // A save the server refuses (the game deleted meanwhile) shows its error and keeps the question.
+            q.CreateQuestions(id);
+            Settle();
+            host.Call("POST", "/api/delete_resource/" + id + "/", token);
+            q.Question_Input.value = "Lost?";
+            Record(q.Audio);
+            q.SaveQuestions();
+            Settle();
+            Assert.True(q.gameObject.activeSelf);
+            Assert.Equal("Lost?", q.Question_Input.value);
+            Assert.StartsWith("404", q.ErrorMessage);
+            GameEvents.OnLOCreated = null; // the refused save's handler goes with the app
+
+            // Without a connection "add another" shows its own error.
+            string refused = q.ErrorMessage;
+            host.Server.Stop();
+            q.AddAnother();
+            Assert.True(Host.RunUntil(() => q.ErrorMessage != refused));
         }
     }
 
@@ -422,6 +484,15 @@ public class AuthoringTests
 
             Assert.Null(s.Root.GetComponentInChildren<GraphicsBank>());
             Assert.Equal(746, s.Game.Icon.width);
+
+            // Without a connection a search hides its spinner and shows that nothing was found.
+            Click(s.BankButton);
+            Settle();
+            bank = s.Root.GetComponentInChildren<GraphicsBank>();
+            host.Server.Stop();
+            bank.Search();
+            Assert.True(Host.RunUntil(() => !bank.Spinner.activeSelf));
+            Assert.True(bank.NoResults.activeSelf);
         }
     }
 
