@@ -121,11 +121,11 @@ public static class GameEvents
         if (OnSoundChanged != null) { OnSoundChanged.Invoke(soundEnabled); }
     }
 
-    public static Action OnReflectionSubmitted;
+    public static Action<uint> OnReflectionSubmitted;
 
-    public static void ReflectionSubmitted()
+    public static void ReflectionSubmitted(uint gameId)
     {
         // fire event if there are listeners
-        if (OnReflectionSubmitted != null) { OnReflectionSubmitted.Invoke(); }
+        if (OnReflectionSubmitted != null) { OnReflectionSubmitted.Invoke(gameId); }
     }
 }

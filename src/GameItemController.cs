@@ -146,11 +146,11 @@ public class GameItemController : MonoBehaviour {
         GameEvents.OnReflectionSubmitted -= ReflectionSubmitted;
     }
 
-    private void ReflectionSubmitted()
+    private void ReflectionSubmitted(uint id)
     {
-        // No id check is made here, so every enabled card raises its comment count when any
-        // reflection is submitted.
-        _data.total_comments += 1;
+        // Every enabled card gets the event, so the id check keeps the count to the matching card.
+        if (_data.id == id)
+            _data.total_comments += 1;
     }
 
     /// <summary>
@@ -689,8 +689,8 @@ public class GameItemController : MonoBehaviour {
         if (request == null)
             yield break;
         Debug.Log(request.text);
-        // A reply that does not contain "None" only logs the error; the card is deleted in any
-        // case unless the token has failed.
+        // A reply that does not contain "None" logs the error; after the token check below it
+        // keeps the card, since the game was not deleted.
         if (!request.text.Contains("None"))
         {
             Debug.Log(request.error);
@@ -702,6 +702,12 @@ public class GameItemController : MonoBehaviour {
         {
             Debug.Log("Signature expired, retrying search game");
             DeleteGame();
+            yield break;
+        }
+
+        if (!request.text.Contains("None"))
+        {
+            GameEvents.ShowSpinner(false);
             yield break;
         }
 

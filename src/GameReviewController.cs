@@ -263,6 +263,8 @@ public class GameReviewController : MonoBehaviour
         if (request.error != null)
         {
             UnityEngine.Debug.Log(request.error);
+            GameEvents.ShowSpinner(false); // Hide Modal
+            yield break;
         }
 
         // The parent table is looked up before this object is destroyed, so the grid can still be
@@ -568,6 +570,8 @@ public class Gamelist_Controller : MonoBehaviour
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add(WebKeys.METHOD_NAME, WebValues.METHOD_GET_ASSIGNMENTS);
             bool request = GeniuSingleton<WebAPI>.Instance.Request(parameters, GameListCallback);        
+            if (!request)
+                GameEvents.ShowSpinner(false); // Hide Modal
         }
     }
 

@@ -181,7 +181,7 @@ public class RateController : MonoBehaviour {
 		if (_isInGame) {
 			GameSceneEvents.SubmitRating ();	
 		} else {
-			GameEvents.ReflectionSubmitted();	
+			GameEvents.ReflectionSubmitted(_gameId);	
 		}
 		ResetReflections();
 	}

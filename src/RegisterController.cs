@@ -116,9 +116,8 @@ public class RegisterController : MonoBehaviour
         if (Icon.sprite2D != null && Icon.sprite2D.name != "kidsIcon")
             icon = Base64Encoder.EncodeTexture(Icon.sprite2D.texture);
 
-        // This check runs before the edit/new split, so it also gates edits, even though Edit
-        // hides the toggle; an edit only goes through if the toggle already holds true.
-        if (!Over18_Toggle.value)
+        // Only a new account needs the over-18 toggle; Edit hides it, so edits skip this check.
+        if (!_isEdit && !Over18_Toggle.value)
         {
             ShowErrorMessage(Localization.Get("over18_error"));
             return;
@@ -456,6 +455,7 @@ public class RegisterController : MonoBehaviour
 
         if (!string.IsNullOrEmpty(response.error))
         {
+            ShowErrorMessage(response.error);
             GameEvents.ShowSpinner(false);
             yield break;
         }
@@ -467,6 +467,7 @@ public class RegisterController : MonoBehaviour
 
         if (info.errors != null && info.errors.Length > 0)
         {
+            ShowErrorMessage(info.errors[0]);
             GameEvents.ShowSpinner(false);
             yield break;
         }
@@ -538,9 +539,14 @@ public class RegisterController : MonoBehaviour
         WebAPI.Instance.OAuth = jwtInfo;
 
 
-        // This exit leaves the spinner on and keeps the user info, unlike the other failures.
+        // A reply without a token fails like the others: the spinner is hidden and the user info
+        // cleared.
         if (string.IsNullOrEmpty(jwtInfo.access_token))
+        {
+            GameEvents.ShowSpinner(false);
+            ValleRa.Instance.DeleteUserInfo();
             yield break;
+        }
 
 
         ValleRa.Instance.UpdateAccessToken(jwtInfo.access_token);

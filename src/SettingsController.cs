@@ -171,6 +171,9 @@ public class SettingsController : MonoBehaviour
 		dictHolder.Add(WebKeys.METHOD_NAME, WebValues.METHOD_GET_ASSIGNMENTS);
 
 		bool success = WebAPI.Instance.Request(dictHolder, this.AssignmentsLoaded);
+		// A request that is not sent gets no callback, so the spinner is hidden here.
+		if (!success)
+			GameEvents.ShowSpinner(false);
 
 	}
 	

@@ -204,9 +204,8 @@ public class SplashController : MonoBehaviour {
             }
         }
 
-		// The login state is set before user info is requested. Opening the game list waits for
-		// OnGetUserInfo.
-		_loggingIn = false;
+		// The login state is set before user info is requested. _loggingIn stays set until
+		// OnGetUserInfo ends, so opening the game list waits for it.
 		_isLoggedin = true;
 
         //Get Information
@@ -268,7 +267,7 @@ public class SplashController : MonoBehaviour {
             }
         }
 
-		_loggingIn = false;
+		_loggingIn = true;
 		_isLoggedin = true;
 
         //Get Information
@@ -286,6 +285,7 @@ public class SplashController : MonoBehaviour {
 		// No request means no callback, so the spinner and the cached user info are cleared here.
 		if (!waiting)
 		{
+			_loggingIn = false;
 			GameEvents.ShowSpinner(false);
 			ValleRa.Instance.DeleteUserInfo();
 		}
@@ -340,6 +340,7 @@ public class SplashController : MonoBehaviour {
     private void CorrectLogin(UserInfo data)
     {
         Debug.Log("Correct login occured");
+        _loggingIn = false;
 
         Midelio.Singleton<InformationController>.Instance.access = data.group;
         if (data.group == null)
@@ -368,6 +369,7 @@ public class SplashController : MonoBehaviour {
     private void IncorrectLogin(string errorMsg)
     {
 		Debug.Log(errorMsg);
+        _loggingIn = false;
         Globals.DeleteUserCredentials();
     }
 

@@ -94,9 +94,15 @@ public class SubmitGameController : MonoBehaviour {
 			 yield break;
 		}
 
+		// A failed request keeps the status and the panel, so the user can send it again.
+		if (!string.IsNullOrEmpty(request.error))
+		{
+			GameEvents.ShowSpinner(false);
+			yield break;
+		}
+
 		Debug.Log(request.text);
-		// Any response that is not a token failure is treated as success; the game's status is set
-		// to "2" and the panel closes.
+		// A successful response sets the game's status to "2" and closes the panel.
 		_controller.ApplyStatus("2");
 		GameEvents.ShowSpinner(false);
 		DestroyPanel();

@@ -56,7 +56,7 @@ public class UserReview : MonoBehaviour {
 		WWW www = new WWW(url);
 		yield return www;
 		Texture imageTexture = www.texture;
-		if(imageTexture != null)
+		if(www.error == null && imageTexture != null)
 		{
 			ProfileImage.mainTexture = imageTexture;
 		}

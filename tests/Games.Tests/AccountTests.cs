@@ -233,7 +233,7 @@ public class AccountTests
             host.Register("teacher1", "Secret1", 2);
             Transform root = LogIn(host, "teacher1", "Secret1");
             GameObject panel = StandIn.NewPrefab("RegistrationPanel");
-            RegisterForm(panel).Over18_Toggle.value = true;
+            RegisterForm(panel);
             EditProfile button = Host.Make<EditProfile>("EditProfile", root, "RegistrationPanel", panel);
             StandIn.Send(button.gameObject, "OnClick");
 

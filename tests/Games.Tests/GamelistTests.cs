@@ -373,8 +373,10 @@ public class GamelistTests
             uint game = NewGame(host, other, "Cats");
             foreach (string text in new[] { "first", "second", "third" })
                 host.Call("POST", "/api/reflections/" + game + "/", other, null, "{\"reflection\":\"" + text + "\"}");
+            NewGame(host, other, "Dogs");
             User(host, "teacher", 2);
-            GameItemController card = Card(SignIn(host, "teacher"), "Cats");
+            Gamelist_Controller list = SignIn(host, "teacher");
+            GameItemController card = Card(list, "Cats");
 
             card.OpenCommentsPanelOther();
             Settle();
@@ -395,6 +397,7 @@ public class GamelistTests
             Assert.Equal("Fun game,third", rows());
             Assert.Equal("", panel.Review_Input.value);
             Assert.Equal(4, card.AmountComments);
+            Assert.Equal(0, Card(list, "Dogs").AmountComments);
         }
     }
 
@@ -434,6 +437,12 @@ public class GamelistTests
             Settle();
             Assert.Equal("teacher", One<ScrollPicker>().GetValue(0));
             One<ScrollPicker>().OnConfirm();
+            // The server can't be reached: the card stays a draft and the panel stays open.
+            host.Server.Stop();
+            One<SubmitGameController>().SubmitForApproval();
+            Settle();
+            Assert.Same(SubmitArt, card.ActionButton.sprite2D);
+            host.Server.Start();
             One<SubmitGameController>().SubmitForApproval();
             Settle();
 
