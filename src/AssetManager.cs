@@ -142,7 +142,7 @@ public class AssetManager : Midelio.Singleton<AssetManager>
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.Log(www.error);
-                yield return false;
+                yield break;
             }
 
             manifest = (AssetBundleManifest)www.assetBundle.LoadAsset("AssetBundleManifest",typeof(AssetBundleManifest));
@@ -336,7 +336,7 @@ public class AssetManager : Midelio.Singleton<AssetManager>
                 if (!isDependency)
                     BundleFinishedLoading();
 
-                yield return false;
+                yield break;
             }
             else
             {

@@ -53,8 +53,10 @@ public class TabHandler : MonoBehaviour {
         if (nextInput != null)
         {
             nextInput.OnPointerClick(new PointerEventData(system)); //if it's an input field, also set the text caret
-            // Hides the placeholder so it does not overlap the caret.
-            nextInput.placeholder.gameObject.SetActive(false);
+            // Hides the placeholder so it does not overlap the caret; the field shows it again
+            // whenever its text is empty.
+            if (nextInput.placeholder != null)
+                nextInput.placeholder.enabled = false;
         }
 
         system.SetSelectedGameObject(next.gameObject);

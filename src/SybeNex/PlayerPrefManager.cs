@@ -7,7 +7,7 @@ namespace SybeNex
 	/// Stand-alone flag stored in PlayerPrefs under "Stand Alone"; it is forced to 1 on every
 	/// start.
 	/// </summary>
-	public class PlayerPrefManager : GeniuSingleton<ValleRa>
+	public class PlayerPrefManager : GeniuSingleton<PlayerPrefManager>
 	{
 		protected override void Start()
 		{

@@ -169,7 +169,7 @@ public class SceneHelpersTests
                 StandIn.PressKey(KeyCode.Tab);
                 StandIn.Frame();
                 Assert.Same(password.gameObject, system.currentSelectedGameObject);
-                Assert.False(password.placeholder.gameObject.activeSelf);
+                Assert.False(password.placeholder.enabled);
 
                 system.SetSelectedGameObject(email.gameObject);
                 StandIn.PressKey(KeyCode.Tab);
@@ -211,6 +211,7 @@ public class SceneHelpersTests
                 StandIn.Frame();
 
                 Assert.Equal(1, PlayerPrefs.GetInt("Stand Alone"));
+                Assert.Same(manager, PlayerPrefManager.Instance);
             }
         }
     }

@@ -79,6 +79,16 @@ public class StartTests
             Assert.Contains(host.Sent("/o/token/"), r => r.Contains("grant_type=refresh_token"));
             Assert.NotEqual(oldToken, ValleRa.Instance.GetAccessToken());
             Assert.EndsWith(" 200 ", host.Sent("/api/classes/").Last());
+
+            // The next refresh fails while the server is down; once it is back, the next request goes out.
+            host.Server.Stop();
+            Thread.Sleep(1200);
+            InformationEvents.RequestClassesAndKids();
+            StandIn.RunFrames(10);
+            host.Server.Start();
+            host.Call("POST", "/api/classes/", host.Token("teacher2", "Secret2"), null, "{\"class_name\":\"Next class\"}");
+            InformationEvents.RequestClassesAndKids();
+            Assert.True(Host.RunUntil(() => Midelio.Singleton<InformationController>.Instance.classes.Count == 2));
         }
     }
 

@@ -188,7 +188,8 @@ namespace SybeNex.Net
 
         /// <summary>
         /// The same two handlers are attached to both success events, in this order, so the token
-        /// timer is reset before the waitlist is replayed.
+        /// timer is reset before the waitlist is replayed. A failed check replays it too, so the
+        /// queued requests get their answers and later ones are sent again.
         /// </summary>
         protected override void Start()
         {
@@ -200,6 +201,7 @@ namespace SybeNex.Net
             SybeNex.Events.Net.OnJWTUpdateStart += BegunAuthLoop;
             SybeNex.Events.Net.OnJWTUpdateSuccess += UpdateJWTAuthTimer;
             SybeNex.Events.Net.OnJWTUpdateSuccess += ExecuteWaitlist;
+            SybeNex.Events.Net.OnJWTUpdateFailure += ExecuteWaitlist;
 
         }
 
@@ -214,6 +216,7 @@ namespace SybeNex.Net
             SybeNex.Events.Net.OnJWTUpdateSuccess -= UpdateJWTAuthTimer;
             SybeNex.Events.Net.OnJWTUpdateSuccess -= ExecuteWaitlist;
             SybeNex.Events.Net.OnJWTUpdateStart -= BegunAuthLoop;
+            SybeNex.Events.Net.OnJWTUpdateFailure -= ExecuteWaitlist;
             base.OnDestroy();
         }
 
@@ -387,7 +390,7 @@ namespace SybeNex.Net
         {
             yield return response;
 
-            if(response == null)
+            if(response == null || !string.IsNullOrEmpty(response.error))
             {
                 SybeNex.Events.Net.JWTUpdateFailure();
                 yield break;
@@ -413,9 +416,9 @@ namespace SybeNex.Net
         }
 
         /// <summary>
-        /// Runs after a successful login or refresh. The flags are cleared before replay so new
-        /// authenticated requests are no longer queued. The list is cleared only after every stored
-        /// request has been sent.
+        /// Runs after a successful login or refresh, and after a failed verify or refresh. The flags
+        /// are cleared before replay so new authenticated requests are no longer queued. The list is
+        /// cleared only after every stored request has been sent.
         /// </summary>
         void ExecuteWaitlist()
         {
@@ -822,7 +825,7 @@ namespace SybeNex.Net
         {
 
             string url = WebURLs.BASE_URL + WebURLs.EDIT_PAGE + input["pageID"] + "/";
-            input.Remove("resourceID");
+            input.Remove("pageID");
             return CreateWebRequest(RequestProperties.Type.POST,url,input,wcb);
         }
 

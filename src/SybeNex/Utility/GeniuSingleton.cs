@@ -33,8 +33,7 @@ namespace SybeNex.Utility
 		}
 
 		/// <summary>
-		/// Only a component of type T registers itself: PlayerPrefManager derives from
-		/// GeniuSingleton&lt;ValleRa&gt; but is no ValleRa. A second T leaves the first in place.
+		/// Only a component of type T registers itself. A second T leaves the first in place.
 		/// </summary>
 		protected virtual void Awake()
 		{
