@@ -105,6 +105,7 @@ public class RegisterController : MonoBehaviour
         }
         else
             Debug.Log("We had a problem: " + www.text + "|" + www.error);
+        www.Dispose();
     }
 
     public void Register()
@@ -201,12 +202,6 @@ public class RegisterController : MonoBehaviour
 
             if (accessType != "student")
             {
-                // LoginData is changed before validation, so the shared profile shows the new
-                // names and e-mail even when the request is refused or fails.
-                info.first_name = FirstName_Input.value;
-                info.last_name = LastName_Input.value;
-                info.email = Email_Input.value;
-
                 if (string.IsNullOrEmpty(FirstName_Input.value) || string.IsNullOrEmpty(LastName_Input.value) ||
                     string.IsNullOrEmpty(Email_Input.value))
                 {
@@ -239,8 +234,6 @@ public class RegisterController : MonoBehaviour
             }
             else
             {
-                info.first_name = FirstName_Input.value;
-                info.last_name = LastName_Input.value;
                 // Students edit only their names; username, e-mail, role and icon are left out of
                 // this request.
                 Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -487,6 +480,12 @@ public class RegisterController : MonoBehaviour
         }
         else
         {
+            // Only an accepted edit reaches the shared profile; a student's form has no e-mail.
+            UserInfo login = Midelio.Singleton<InformationController>.Instance.LoginData;
+            login.first_name = FirstName_Input.value;
+            login.last_name = LastName_Input.value;
+            if (Midelio.Singleton<InformationController>.Instance.access != "student")
+                login.email = Email_Input.value;
             StartCoroutine(ApiCallback(response));
         }
     }

@@ -8,6 +8,7 @@ public class UserProfileImage : MonoBehaviour {
     public Sprite Image;
     public String Hello;
     private string _url;
+    private Sprite _loaded;
 
     void OnEnable()
     {
@@ -40,12 +41,19 @@ public class UserProfileImage : MonoBehaviour {
         if (www.isDone && www.error == null)
         {
             Texture2D profile = www.texture;
-            Image = Sprite.Create(profile, new Rect(0f, 0f, profile.width, profile.height), new Vector2(0.5f, 0.5f));
+            // The sprite and texture of the last load are released; an inspector sprite is kept.
+            if (_loaded != null)
+            {
+                Destroy(_loaded.texture);
+                Destroy(_loaded);
+            }
+            Image = _loaded = Sprite.Create(profile, new Rect(0f, 0f, profile.width, profile.height), new Vector2(0.5f, 0.5f));
         }
         else
         {
             Debug.Log (_url);
             Debug.Log("We had a problem: " + www.text + "|" + www.error);
         }
+        www.Dispose();
     }
 }
