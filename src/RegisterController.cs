@@ -198,7 +198,6 @@ public class RegisterController : MonoBehaviour
         else
         {
             string accessType = Midelio.Singleton<InformationController>.Instance.access;
-            UserInfo info = Midelio.Singleton<InformationController>.Instance.LoginData;
 
             if (accessType != "student")
             {
