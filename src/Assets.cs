@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class Assets
 {
-    private Sprite[] assets1;
+    private Sprite[] letterSprites;
     private Sprite[] assets2;
     private Sprite[] assets3;
 
@@ -11,7 +11,7 @@ public class Assets
 
     public Assets()
     {
-        assets1 = Resources.LoadAll<Sprite>("SpellingBe Fonset");
+        letterSprites = Resources.LoadAll<Sprite>("SpellingBe Fonset");
     }
 
     public static Assets Instance
@@ -35,7 +35,7 @@ public class Assets
     public Sprite GetSprite(string name)
     {
         Sprite sprite;
-        sprite = TryGetSprite(assets1, name);
+        sprite = TryGetSprite(letterSprites, name);
 
         if(sprite != null)
         {
