@@ -18,7 +18,7 @@ public class HangmanLogic : MonoBehaviour {
 
     private string[] _answerToShow;
     private char[] answerArray;
-    private int z; // number of revealed characters in the answer, spaces included
+    private int revealedCount; // number of revealed characters in the answer, spaces included
     
     void OnEnable()
     {
@@ -80,9 +80,9 @@ public class HangmanLogic : MonoBehaviour {
         string[] _words = fullString.Split(' ');
 
         // the spaces between words count as already revealed
-        z = (_words.Length -1);
+        revealedCount = (_words.Length -1);
 
-        Debug.Log("Empty spaces in this answer: " + z);
+        Debug.Log("Empty spaces in this answer: " + revealedCount);
     }
     /// <summary>
     /// The player has click a key on the hangman gui
@@ -110,7 +110,7 @@ public class HangmanLogic : MonoBehaviour {
                 _letterFound++;
                 // Counts every position that matches, so a repeated letter counts once for each
                 // place it appears.
-                z++;
+                revealedCount++;
                 _answerToShow[i] = answerArray[i].ToString();
                 FillWordWithLetters();
             }
@@ -125,12 +125,12 @@ public class HangmanLogic : MonoBehaviour {
             GameSceneEvents.RightLetter();
             // The question is solved when the revealed count equals the answer length, spaces
             // included.
-            if (z == answerArray.Length)
+            if (revealedCount == answerArray.Length)
             {
                 // if the answer length is the same as the player found number let NEXT LEVEL expose
                 // do not allow the user to put any more keys until they press the "next question" button
                 OldAdminPanels.GameController.CanPressKeys = false;
-                z = 0;
+                revealedCount = 0;
                 GameSceneEvents.ShowNextQuestionButton(true);
                 GameSceneEvents.PointsScored(1);
             }
