@@ -34,10 +34,9 @@ namespace OldAdminPanels
         public string LevelDirection;
 
         /// <summary>
-        /// Wrong letters on the current question, despite the name; it resets to 0 on each new
-        /// question.
+        /// Wrong letters on the current question; it resets to 0 on each new question.
         /// </summary>
-        private int _canPressKeys;
+        private int _wrongLetters;
 
         public GameUI Game_Interface;
         public GameObject Leaderboard;
@@ -137,11 +136,11 @@ namespace OldAdminPanels
         private void WrongLetter()
         {
             // The piece index is shown before the count goes up, so the pieces go 0 to 5.
-            GameSceneEvents.ShowHangmanPiece(_canPressKeys);
-            _canPressKeys++;
+            GameSceneEvents.ShowHangmanPiece(_wrongLetters);
+            _wrongLetters++;
             // On the sixth wrong letter the question is lost: keys are locked, one point is taken
             // off and the answer is shown. The next question loads after 3 seconds.
-            if (_canPressKeys == 6)
+            if (_wrongLetters == 6)
             {
                 CanPressKeys = false;
                 GameSceneEvents.PointsScored(-1);
@@ -321,7 +320,7 @@ namespace OldAdminPanels
             GameSceneEvents.PlayInstructionsSound();
             GameSceneEvents.ShowNextQuestionButton(false);
             // Resets the wrong-letter count so the next question starts with a clean hangman.
-            _canPressKeys = 0;
+            _wrongLetters = 0;
 
             GameSceneEvents.NextLetterLoaded();
             // The index moves on before the check, so finishing the last question leads to
@@ -397,7 +396,7 @@ namespace OldAdminPanels
                     GameSceneEvents.HangmanQuestion(q, _currentQuestion.answer[0].text);
 
                     CanPressKeys = true;
-                    _canPressKeys = 0;
+                    _wrongLetters = 0;
 
                     Game_Interface.LoadCurrentQuestion(_currentQuestion, _indexOfCorrectAnswer);
 				}
