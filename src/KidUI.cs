@@ -32,7 +32,7 @@ public class KidUI : MonoBehaviour {
 	private GameObject _kid;
 	public ClassData _cd;
 	private bool _isEdit;
-	private UITable table2;
+	private UITable outerTable;
 	
 	[Header("Toggles")]
 	public UIToggle English_Toggle;
@@ -118,10 +118,10 @@ public class KidUI : MonoBehaviour {
 	{
 		// The edit form is created as a child of this row and gets this row as its original, which
 		// makes its Save send an edit instead of an add.
-		GameObject button = (GameObject)NGUITools.AddChild(this.gameObject,EditKid_Prefab);
-		button.transform.localPosition = new Vector3(0, -350, 0);
-		KidUI ski_c = button.GetComponent<KidUI>();
-		ski_c.LoadKidInformation(_data, this.gameObject);
+		GameObject editForm = NGUITools.AddChild(this.gameObject,EditKid_Prefab);
+		editForm.transform.localPosition = new Vector3(0, -350, 0);
+		KidUI editFormUI = editForm.GetComponent<KidUI>();
+		editFormUI.LoadKidInformation(_data, this.gameObject);
 		UITable grid = NGUITools.FindInParents<UITable>(this.gameObject);
 		 if (grid != null)
 		 {
@@ -129,8 +129,8 @@ public class KidUI : MonoBehaviour {
 			 Debug.Log("REPOSITIONING TABLE " + grid.name);
 			 // The outer table holds this row's table and is laid out again 0.4 s later, after the
 			 // inner table has had time to settle.
-			 table2 = NGUITools.FindInParents<UITable>(grid.transform.parent.gameObject);
-			 if (table2 != null)
+			 outerTable = NGUITools.FindInParents<UITable>(grid.transform.parent.gameObject);
+			 if (outerTable != null)
 			 {
 				 Invoke("RepositionTable", 0.4f);
 			 }
@@ -143,7 +143,7 @@ public class KidUI : MonoBehaviour {
 
 	void RepositionTable()
 	{
-		table2.Reposition();
+		outerTable.Reposition();
 	}
 
 
