@@ -24,7 +24,7 @@ public class CategoryScrollpicker : OpenScrollpickerWithRemoteData {
 
 		Dictionary<string, object> request = new Dictionary<string, object>();
 		request.Add(WebKeys.METHOD_NAME, WebValues.METHOD_GET_GRAPHICS_BANK_CATAGORIES);
-		bool apiSuccess = GeniuSingleton<WebAPI>.Instance.Request(request, GradeCallback);
+		bool apiSuccess = GeniuSingleton<WebAPI>.Instance.Request(request, CategoriesCallback);
 		if (apiSuccess == true){
 			Debug.Log("Success going up!");
 		}
@@ -33,7 +33,7 @@ public class CategoryScrollpicker : OpenScrollpickerWithRemoteData {
 			Debug.Log("no success going up! D:");
 		}
 	}
-	private IEnumerator GradeCallback(WWW request) {
+	private IEnumerator CategoriesCallback(WWW request) {
 		yield return request;
 		if(request == null) yield break;
 		Debug.Log(request.text);

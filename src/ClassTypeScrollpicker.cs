@@ -11,7 +11,7 @@ using SybeNex.Utility;
 public class ClassTypeScrollpicker : OpenScrollpickerWithRemoteData {
 	public bool Subjects;
 	ClassTypeData[] m_AvailableTypes;
-	Dictionary<string, string> gradesDict = new Dictionary<string, string>();
+	Dictionary<string, string> classTypesDict = new Dictionary<string, string>();
 	string _valueId;
 
 	public override void FetchRemoteData() {
@@ -19,7 +19,7 @@ public class ClassTypeScrollpicker : OpenScrollpickerWithRemoteData {
 
 		Dictionary<string, object> request = new Dictionary<string, object>();
 		request.Add(WebKeys.METHOD_NAME, WebValues.METHOD_GET_ClASSES_TYPES);
-		bool apiSuccess = GeniuSingleton<WebAPI>.Instance.Request(request, ApproversCallback);
+		bool apiSuccess = GeniuSingleton<WebAPI>.Instance.Request(request, ClassTypesCallback);
 		if (apiSuccess == false){
 			GameEvents.ShowSpinner(false);
 		}
@@ -28,7 +28,7 @@ public class ClassTypeScrollpicker : OpenScrollpickerWithRemoteData {
 		}
 	}
 
-	private IEnumerator ApproversCallback(WWW request) {
+	private IEnumerator ClassTypesCallback(WWW request) {
 		yield return request;
 		if(request == null) yield break;
 
@@ -40,25 +40,25 @@ public class ClassTypeScrollpicker : OpenScrollpickerWithRemoteData {
 		}
 
 		Debug.Log(request.text);
-		List<string> gradesList = new List<string>();
+		List<string> classTypesList = new List<string>();
 		m_AvailableTypes = GeniusJSON.FromJSON<ClassTypeData>(request.text);
 		foreach (ClassTypeData type in m_AvailableTypes){
-			gradesList.Add(Localization.Get(type.name));
+			classTypesList.Add(Localization.Get(type.name));
 			// Add throws when two types localize to the same text.
-			gradesDict.Add(Localization.Get(type.name), type.id.ToString());
+			classTypesDict.Add(Localization.Get(type.name), type.id.ToString());
 			
 			if(Value0 == null){
 				Value0 = Localization.Get(type.name);
 			}
 		}
-		toSend.Add(gradesList);
+		toSend.Add(classTypesList);
 		GameEvents.ShowSpinner(false);
 	}
 
 	public string GetValue(){
-		if(gradesDict != null && Value0 != null && gradesDict.ContainsKey(Value0)){
+		if(classTypesDict != null && Value0 != null && classTypesDict.ContainsKey(Value0)){
 			// An unknown or unset Value0 gives the id passed to SetValue.
-			return gradesDict[Value0];
+			return classTypesDict[Value0];
 		}
 		
 		else{
