@@ -58,9 +58,9 @@ public class OpenScrollpicker : MonoBehaviour
 
             List<List<string>> toSend = new List<List<string>>();  
 
-            foreach (var xx in Values)
+            foreach (var group in Values)
             {
-                toSend.Add(xx.values.ToList());
+                toSend.Add(group.values.ToList());
             }  
             
 	        _scrollPicker = _instance.GetComponent<ScrollPicker>();
@@ -194,8 +194,8 @@ public class OpenScrollpicker : MonoBehaviour
                     // Search language code: 0 is English, 1 is Spanish.
                     InformationController.Search.Language = 0;
 
-                    this.Values[0].values[0] = Localization.Get("lang_english");
-                    this.Values[0].values[1] = Localization.Get("lang_spanish");
+                    this.Values[0].values[OPTION_ENGLISH] = Localization.Get("lang_english");
+                    this.Values[0].values[OPTION_SPANISH] = Localization.Get("lang_spanish");
                     // Destroying the instance makes the next open rebuild the picker with the
                     // relabelled options.
                     Destroy(this._instance);
@@ -217,8 +217,8 @@ public class OpenScrollpicker : MonoBehaviour
 
                     InformationController.Search.Language = 1;
 
-                    this.Values[0].values[0] = Localization.Get("lang_english");
-                    this.Values[0].values[1] = Localization.Get("lang_spanish");
+                    this.Values[0].values[OPTION_ENGLISH] = Localization.Get("lang_english");
+                    this.Values[0].values[OPTION_SPANISH] = Localization.Get("lang_spanish");
                     Destroy(this._instance);
                     this._instance = null;
 
@@ -261,9 +261,9 @@ public class OpenScrollpicker : MonoBehaviour
                 }
             }
             
-            foreach (var xx in Values)
+            foreach (var group in Values)
             {
-                toSend.Add(xx.values.ToList());
+                toSend.Add(group.values.ToList());
             }
 
             _scrollPicker = this._instance.GetComponent<ScrollPicker>();
@@ -279,7 +279,7 @@ public class OpenScrollpicker : MonoBehaviour
     /// Arguments are day, month, year, but the columns are month, day, year; month must be the
     /// short month text in the current language.
     /// </summary>
-    public void SetValueForDate(string day, string month, string yearT)
+    public void SetValueForDate(string day, string month, string year)
     {        		
         if (this._instance == null)
         {
@@ -311,16 +311,16 @@ public class OpenScrollpicker : MonoBehaviour
             this.Values[2] = years;
 
             List<List<string>> toSend = new List<List<string>>();
-            foreach (var xx in Values)
+            foreach (var group in Values)
             {
-                toSend.Add(xx.values.ToList());
+                toSend.Add(group.values.ToList());
             }
 
             _scrollPicker = this._instance.GetComponent<ScrollPicker>();
             _scrollPicker.LoadScrollpicker(Localization.Get(Title), toSend, this);            
             _scrollPicker.SetValue(month, 0);
             _scrollPicker.SetValue(day, 1);
-            _scrollPicker.SetValue(yearT, 2);   
+            _scrollPicker.SetValue(year, 2);   
             this.ValueDate = string.Format("{0}/{1}/{2}", _scrollPicker.GetValue(0), _scrollPicker.GetValue(1), _scrollPicker.GetValue(2));
         }
     }
