@@ -33,11 +33,11 @@ public class CenterScrollviewOnClick : MonoBehaviour
 		}
 	}
 
-	private void MoveTo(int index)
+	private void MoveTo(int direction)
 	{
-		// Each step shifts the grid by 581 units; a negative index moves it left, showing the next
+		// Each step shifts the grid by 581 units; a negative direction moves it left, showing the next
 		// item.
-		int itemLength = 581 * index;
+		int itemLength = 581 * direction;
 		
 		_lastPosition += itemLength;
 		Vector3 customPos = new Vector3 (_lastPosition, Elements.transform.localPosition.y, Elements.transform.localPosition.z);
