@@ -110,9 +110,9 @@ public class Teacher_MyClasses_Controller : MonoBehaviour {
 
 	public void AddStudentToClass(){
 		GameObject o = NGUITools.AddChild(KidsGrid.gameObject, Addkid_Prefab);
-		KidUI newCustomActivity = o.GetComponent<KidUI>();
+		KidUI newKid = o.GetComponent<KidUI>();
 		// The new row is given the current class so the student is added to it.
-		newCustomActivity._cd = _cd;
+		newKid._cd = _cd;
 		KidsGrid.Reposition();
 		Table.Reposition();
 	}
