@@ -18,7 +18,7 @@ public class AmountAssigns : MonoBehaviour {
         Button.SetActive(false);
         Dictionary<string, object> parms = new Dictionary<string, object>();
         parms.Add(WebKeys.METHOD_NAME, WebValues.METHOD_GET_ASSIGNMENTS);
-        bool token = GeniuSingleton<WebAPI>.Instance.Request(parms, GamesToReviewCallback);
+        GeniuSingleton<WebAPI>.Instance.Request(parms, GamesToReviewCallback);
     }
 
 

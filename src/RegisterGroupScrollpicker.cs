@@ -47,8 +47,7 @@ public class RegisterGroupScrollpicker : OpenScrollpickerWithRemoteData
             yield break;
         }
 
-        string responseText = response.text;
-        m_AvailableGroups = GeniusJSON.FromJSON<UserGroup>(responseText);
+        m_AvailableGroups = GeniusJSON.FromJSON<UserGroup>(response.text);
         List<string> availableGroupNames = new List<string>();
 
         foreach (var grp in m_AvailableGroups)

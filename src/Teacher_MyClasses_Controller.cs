@@ -123,6 +123,6 @@ public class Teacher_MyClasses_Controller : MonoBehaviour {
 
 	public void AddClass () {
 		GameObject root = GameObject.Find("UI Root");
-		GameObject o = NGUITools.AddChild(root, AddClass_Prefab);
+		NGUITools.AddChild(root, AddClass_Prefab);
 	}
 }
