@@ -13,7 +13,7 @@ public class Base64Encoder : MonoBehaviour
 		if (texture != null)
 		{
 			string encodedstring;
-			encodedstring = encodedstring = System.Convert.ToBase64String(texture.EncodeToPNG());
+			encodedstring = System.Convert.ToBase64String(texture.EncodeToPNG());
 			// The prefix "base64" is joined directly to the data with no separator.
 			encodedstring = string.Format("base64{0}",encodedstring);
 			return encodedstring;
