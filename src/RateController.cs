@@ -134,7 +134,7 @@ public class RateController : MonoBehaviour {
 			{
 				commentNext = listComments[i] as Dictionary<string, object>;
 				OtherComments.SetActive(true);
-				GameObject obj = (GameObject)NGUITools.AddChild(ReviewGrid.gameObject,UserReview_Prefab);
+				GameObject obj = NGUITools.AddChild(ReviewGrid.gameObject,UserReview_Prefab);
 				// Each comment must have username, image and comment keys, or an exception is
 				// thrown.
 				obj.GetComponent<UserReview>().LoadUserReview(commentNext["username"].ToString(), commentNext["image"].ToString(), commentNext["comment"].ToString());

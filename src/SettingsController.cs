@@ -127,7 +127,7 @@ public class SettingsController : MonoBehaviour
 			// so a token retry does not duplicate them.
 			foreach (SearchGameData gamedata in assignmentData.Assignments)
 			{
-				GameObject obj = (GameObject)NGUITools.AddChild(MyAssignmentsGrid.gameObject, AssignmentPrefab);
+				GameObject obj = NGUITools.AddChild(MyAssignmentsGrid.gameObject, AssignmentPrefab);
 				obj.GetComponentInChildren<UILabel>().text = gamedata.title;
 				obj.GetComponentInChildren<assignment>().GameId = gamedata.id;
 			}
