@@ -264,20 +264,20 @@ public class GameItemController : MonoBehaviour {
         _createGame.EditGame(_data, gameObject);
     }
 
-    private void ApplyAssignmentStatus(bool is_a, int s_status = 0)
+    private void ApplyAssignmentStatus(bool isAssigned, int assignmentStatus = 0)
     {
 
-        // Any value of s_status other than 0 or 1 on an assigned game leaves the last sprite in
-        // place.
-        if (!is_a)
+        // Any value of assignmentStatus other than 0 or 1 on an assigned game leaves the last sprite
+        // in place.
+        if (!isAssigned)
         {
             AssignStatus.sprite2D = Assign;
         }
-        else if (is_a && s_status == 0)
+        else if (isAssigned && assignmentStatus == 0)
         {
             AssignStatus.sprite2D = Assigned;
         }
-        else if(is_a && s_status == 1)
+        else if(isAssigned && assignmentStatus == 1)
         {
             AssignStatus.sprite2D = Completed;
         }
@@ -301,8 +301,7 @@ public class GameItemController : MonoBehaviour {
     }
     private void ShowAssignPanel()
     {
-        GameObject temp = GameObject.Find("UI Root");
-        GameObject dialog = NGUITools.AddChild(temp, AssignPanel);
+        GameObject dialog = NGUITools.AddChild(GameObject.Find("UI Root"), AssignPanel);
         dialog.GetComponent<Assignment_Controller>().Load_AssignController(_data);
     }
 
@@ -481,8 +480,7 @@ public class GameItemController : MonoBehaviour {
 
     private void CreateApprovalList()
     {
-        GameObject temp = GameObject.Find("UI Root");
-        GameObject dialog = NGUITools.AddChild(temp, SubmitPanel);
+        GameObject dialog = NGUITools.AddChild(GameObject.Find("UI Root"), SubmitPanel);
         Debug.Log("lets create the aproverlist!");
         dialog.GetComponent<SubmitGameController>().LoadSubmitGamePanel(_data, this);
 
@@ -615,8 +613,7 @@ public class GameItemController : MonoBehaviour {
 
     public void OpenRatingPanel()
     {
-        GameObject temp = GameObject.Find("UI Root");
-        GameObject dialog = NGUITools.AddChild(temp, Rating_Panel);
+        GameObject dialog = NGUITools.AddChild(GameObject.Find("UI Root"), Rating_Panel);
         dialog.GetComponent<RateController>().LoadReflectionPanel(_data.id, false);
 
     }
