@@ -92,11 +92,11 @@ public class GameReviewController : MonoBehaviour
         }
     }
 
-    private void SetReviewButtonActive(bool button01, bool button02, bool button03)
+    private void SetReviewButtonActive(bool submit, bool submitted, bool rejected)
     {
-        Submit_Button.SetActive(button01);
-        Submitted_Button.SetActive(button02);
-        Submitted_Rejected_Button.SetActive(button03);
+        Submit_Button.SetActive(submit);
+        Submitted_Button.SetActive(submitted);
+        Submitted_Rejected_Button.SetActive(rejected);
     }
 
     IEnumerator LoadImage(string url)
@@ -377,22 +377,22 @@ public class Gamelist_Controller : MonoBehaviour
         // most once, by checking UI Root's children by name.
         if (Midelio.Singleton<InformationController>.Instance.classes.Count <= 0 && Midelio.Singleton<InformationController>.Instance.access == "class")
         {
-            GameObject obj = GameObject.Find("UI Root");
-            int count = obj.transform.childCount;
+            GameObject uiRoot = GameObject.Find("UI Root");
+            int count = uiRoot.transform.childCount;
 
-            bool flag = true;
+            bool addPrompt = true;
             for (int i = 0; i < count; i++)
             {
-                if (obj.transform.GetChild(i).name.Contains("AddNewClass"))
+                if (uiRoot.transform.GetChild(i).name.Contains("AddNewClass"))
                 {
-                    flag = false;
+                    addPrompt = false;
                     break;
                 }
             }
 
-            if (flag)
+            if (addPrompt)
             {
-                NGUITools.AddChild(obj, PrefabAddClass);
+                NGUITools.AddChild(uiRoot, PrefabAddClass);
             }
         }
 	}
