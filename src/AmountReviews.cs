@@ -20,7 +20,7 @@ public class AmountReviews : MonoBehaviour {
         parms.Add(WebKeys.METHOD_NAME, WebValues.METHOD_SEARCH_APPROVER);
         parms.Add("game", "spellingbee");
         parms.Add("type", "game");
-        bool token = GeniuSingleton<WebAPI>.Instance.Request(parms, GamesToReviewCallback);
+        bool waiting = GeniuSingleton<WebAPI>.Instance.Request(parms, GamesToReviewCallback);
     }
 
     private IEnumerator GamesToReviewCallback(UnityEngine.WWW request)
@@ -42,10 +42,10 @@ public class AmountReviews : MonoBehaviour {
         Debug.Log(request.text);
         if (request.error == null)
         {
-            ResourcesListData _data = new ResourcesListData();
-            _data = JsonUtility.FromJson<ResourcesListData>(request.text);
+            ResourcesListData resourceData = new ResourcesListData();
+            resourceData = JsonUtility.FromJson<ResourcesListData>(request.text);
             // Amount counts the resources in the response.
-            Amount = _data.Resources.Count;
+            Amount = resourceData.Resources.Count;
             if (Amount > 0)
             {
                 Button.SetActive(true);
