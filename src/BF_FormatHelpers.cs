@@ -36,21 +36,21 @@ public static class BF_FormatHelpers {
     /// </summary>
     public static string FormatHour(int totalSeconds) {
         TimeSpan ts = new TimeSpan(0, 0, totalSeconds);
-        string hourArray;
-        string minuteArray;
-        string secondArray;
+        string hours;
+        string minutes;
+        string seconds;
         if(ts.Hours > 0) {
-            hourArray = ts.Hours.ToString();
-            minuteArray = ts.Minutes > 9 ? ts.Minutes.ToString() : "0" + ts.Minutes.ToString();
-            secondArray = ts.Seconds > 9 ? ts.Seconds.ToString() : "0" + ts.Seconds.ToString();
+            hours = ts.Hours.ToString();
+            minutes = ts.Minutes > 9 ? ts.Minutes.ToString() : "0" + ts.Minutes.ToString();
+            seconds = ts.Seconds > 9 ? ts.Seconds.ToString() : "0" + ts.Seconds.ToString();
 
-            return string.Format("{0}:{1}:{2}", hourArray, minuteArray, secondArray);
+            return string.Format("{0}:{1}:{2}", hours, minutes, seconds);
         }
         else {
-            minuteArray = ts.Minutes > 9 ? ts.Minutes.ToString() : "0" + ts.Minutes.ToString();
-            secondArray = ts.Seconds > 9 ? ts.Seconds.ToString() : "0" + ts.Seconds.ToString();
+            minutes = ts.Minutes > 9 ? ts.Minutes.ToString() : "0" + ts.Minutes.ToString();
+            seconds = ts.Seconds > 9 ? ts.Seconds.ToString() : "0" + ts.Seconds.ToString();
 
-            return string.Format("{0}:{1}", minuteArray, secondArray);
+            return string.Format("{0}:{1}", minutes, seconds);
         }
     }
 
