@@ -201,13 +201,11 @@ public class AssetManager : Midelio.Singleton<AssetManager>
             // An empty bundle name means the prefab sits at the Resources root.
             if (!string.IsNullOrEmpty(prefab.BundleName))
             {
-                Object asset = Resources.Load(string.Format("{0}/{1}", prefab.BundleName, prefab.PrefabName));
-                return asset;
+                return Resources.Load(string.Format("{0}/{1}", prefab.BundleName, prefab.PrefabName));
             }
             else
             {
-                Object asset = Resources.Load(prefab.PrefabName);
-                return asset;
+                return Resources.Load(prefab.PrefabName);
             }
         }
     }

@@ -28,8 +28,7 @@ namespace SybeNex
 		public int StandAloneMode {
             get {
                 // Reads 0 when the key has never been set.
-                int result = PlayerPrefs.GetInt("Stand Alone");
-                return result;
+                return PlayerPrefs.GetInt("Stand Alone");
             }
             set {
                 PlayerPrefs.SetInt("Stand Alone", value);
