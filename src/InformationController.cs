@@ -18,11 +18,11 @@ public class InformationController : Midelio.Singleton<InformationController> {
 	public class SearchInformation{
 	  	public int CareerSet = 0;
         /// <summary>
-        /// 4294967295 equals uint.MaxValue, the same unset marker Globals uses.
+        /// uint.MaxValue is the same unset marker Globals uses.
         /// </summary>
-        public uint Grade = 4294967295;
+        public uint Grade = uint.MaxValue;
         public string Search;
-        public uint Language = 4294967295;
+        public uint Language = uint.MaxValue;
         public bool AllGames = true;
         public int OnlyAssigned = 0;
 	}
