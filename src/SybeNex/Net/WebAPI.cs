@@ -345,8 +345,8 @@ namespace SybeNex.Net
                 case JWTLoop.Refresh:
                 // Refresh sends form.data, not the JSON string, because the token endpoint is
                 // called form-encoded.
-                WWW www2 = new WWW(url, form.data, headers);
-                PrisaLio<WebAPI>.s_Instance.StartCoroutine(OnRefreshJWTResponse(www2));
+                www = new WWW(url, form.data, headers);
+                PrisaLio<WebAPI>.s_Instance.StartCoroutine(OnRefreshJWTResponse(www));
                 break;
 
                 default:
@@ -1019,8 +1019,7 @@ namespace SybeNex.Net
                     }
 
                     DateTime dtNow = DateTime.Now; 
-                    DateTime timeJWT = m_JWTTimeSinceLastVerification;
-                    TimeSpan result = dtNow - timeJWT;
+                    TimeSpan result = dtNow - m_JWTTimeSinceLastVerification;
                     var totalMil = dtNow.Subtract( m_JWTTimeSinceLastVerification).Milliseconds;
 
 
