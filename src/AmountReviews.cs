@@ -20,7 +20,7 @@ public class AmountReviews : MonoBehaviour {
         parms.Add(WebKeys.METHOD_NAME, WebValues.METHOD_SEARCH_APPROVER);
         parms.Add("game", "spellingbee");
         parms.Add("type", "game");
-        bool waiting = GeniuSingleton<WebAPI>.Instance.Request(parms, GamesToReviewCallback);
+        GeniuSingleton<WebAPI>.Instance.Request(parms, GamesToReviewCallback);
     }
 
     private IEnumerator GamesToReviewCallback(UnityEngine.WWW request)
